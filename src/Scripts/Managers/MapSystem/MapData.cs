@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "MapData", menuName = "MapSystem/MapData")]
+public class MapData : ScriptableObject
+{
+	[SerializeField]
+	MapType mapType;
+	public MapType MapType
+	{
+		get
+		{
+			return mapType;
+		}
+	}
+
+	[SerializeField]
+	Sprite mapBackground;
+	public Sprite MapBackground
+	{
+		get
+		{
+			return mapBackground;
+		}
+	}
+
+	[SerializeField]
+	public List<MapPrefabs> 	MapObjects = new List<MapPrefabs>();
+}
+
+[System.Serializable]
+public class MapPrefabs
+{
+	public string				ObjectName;
+	public bool 				DisableAutoLocate;
+	public float 				Radius;
+
+	public bool Weapon;
+	public bool Tree;
+	public bool Box;
+	public bool Wall;
+		
+	public PrefabData[] 		PrefabData;
+}
