@@ -6,6 +6,7 @@ public enum AIType {
     Coward,
     Turmikli,
     Miniguner,
+    Skulker,
     Egzersizci
 }
 

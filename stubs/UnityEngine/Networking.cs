@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Networking: UnityWebRequest does real HTTP with HttpClient. When the setting UNITY_SERVER_URL is set
 // (for example http://127.0.0.1:5080), every request to another host goes to that server instead, path and query kept,
 // with the original host in the X-Original-Host header: that is how the game's servers are pointed at the stand-in server.
+// A request ends within its timeout (30 s when none is set).
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -116,10 +117,21 @@ namespace UnityEngine.Networking
             return op;
         }
 
+        /// <summary>
+        /// The frame loop runs faster than real time, so a coroutine that waits on a request holds its frame until the
+        /// request has finished: to the game a request always takes one frame.
+        /// </summary>
         sealed class WebOperation : UnityWebRequestAsyncOperation
         {
             public WebOperation(UnityWebRequest r) { webRequest = r; }
-            internal override bool Done => webRequest.isDone;
+            internal override bool Done
+            {
+                get
+                {
+                    webRequest.Wait();
+                    return true;
+                }
+            }
         }
 
         /// <summary>Where a request really goes: the stand-in server when UNITY_SERVER_URL is set.</summary>
@@ -169,6 +181,8 @@ namespace UnityEngine.Networking
             }
         }
 
+        internal void Wait() => task?.Wait();
+
         public void Abort() { }
 
         public void Dispose() { }
@@ -193,7 +207,15 @@ namespace UnityEngine
             request.SendWebRequest();
         }
 
-        public override bool keepWaiting => !request.isDone;
+        public override bool keepWaiting
+        {
+            get
+            {
+                request.Wait();
+                return false;
+            }
+        }
+
         public bool isDone => request.isDone;
         public string error => request.error;
         public string text => request.downloadHandler.text;

@@ -166,6 +166,7 @@ namespace UnityEngine
         public void SetColor(string name, Color value) => properties[name] = value;
         public void SetTexture(string name, Texture value) => properties[name] = value;
         public void SetVector(string name, Vector4 value) => properties[name] = value;
+        public void SetTextureOffset(string name, Vector2 value) => properties[name + "_Offset"] = value;
         public int GetInt(string name) => properties.TryGetValue(name, out var v) && v is int i ? i : 0;
         public float GetFloat(string name) => properties.TryGetValue(name, out var v) && v is float f ? f : 0f;
         public Color GetColor(string name) => properties.TryGetValue(name, out var v) && v is Color c ? c : Color.white;
@@ -228,6 +229,7 @@ namespace UnityEngine
         public int[] triangles = new int[0];
         public Vector2[] uv = new Vector2[0];
         public Color[] colors = new Color[0];
+        public Color32[] colors32 { get => colors.Select(c => (Color32)c).ToArray(); set => colors = value.Select(c => (Color)c).ToArray(); }
         public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; colors = new Color[0]; }
         public void RecalculateBounds() { }
         public void RecalculateNormals() { }
@@ -349,6 +351,48 @@ namespace UnityEngine
 
         /// <summary>No renderer: rendering leaves the target as it is.</summary>
         public void Render() { }
+    }
+
+    /// <summary>Editor-only drawing: nothing to draw here.</summary>
+    public static class Gizmos
+    {
+        public static Color color { get; set; }
+        public static void DrawWireSphere(Vector3 center, float radius) { }
+        public static void DrawLine(Vector3 from, Vector3 to) { }
+    }
+
+    /// <summary>Immediate drawing: there is no renderer, so drawing leaves the target as it is.</summary>
+    public static class Graphics
+    {
+        public static void SetRenderTarget(RenderTexture rt) => RenderTexture.active = rt;
+        public static void DrawTexture(Rect screenRect, Texture texture) { }
+        public static void Blit(Texture source, RenderTexture dest) { }
+    }
+
+    public static class GL
+    {
+        public static void LoadPixelMatrix(float left, float right, float bottom, float top) { }
+        public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
+        public static void PushMatrix() { }
+        public static void PopMatrix() { }
+    }
+
+    public class GUIStyleState
+    {
+        public Color textColor;
+    }
+
+    public class GUIStyle
+    {
+        public TextAnchor alignment;
+        public int fontSize;
+        public GUIStyleState normal = new GUIStyleState();
+    }
+
+    public static class GUI
+    {
+        public static void Label(Rect position, string text, GUIStyle style) { }
+        public static void Label(Rect position, string text) { }
     }
 
     [Serializable]

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DalraVo.Currency;
 using DalraVo.Ranking;
-using DalraVo.ScriptableObject;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Serialization;

@@ -97,7 +97,7 @@ public class AchievementItem : MonoBehaviour {
             bool showRatioText = true;
 
             // Toplam oynanma süresi dakika cinsinden hesaplanıyor.
-            if (achievementType == AchievementType.PlayTime)
+            if (achievementType == AchievementType.TotalPlayTime)
             {
                 fillAmount = (int)(ScoreManager.TotalPlayTime / 60);
             }

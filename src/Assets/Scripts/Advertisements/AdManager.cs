@@ -204,7 +204,7 @@ namespace DalraVo.TransportLayer.Development {
     public void ShowRewardedVideo(string adUnitId, string from) {
       Log("Show rewarded video - adUnitId : " + adUnitId);
       if (OnRewardedVideoShowEvent != null) {
-        OnRewardedVideoShowEvent(adUnitId, from, UnityEngine.Random.Range(0, 100) <= 10 ? AdResult.FAIL : AdResult.SUCCESS);
+        OnRewardedVideoShowEvent(adUnitId, from, UnityEngine.Random.Range(0, 100) <= 10 ? AdResult.ERROR : AdResult.REWARD);
       }
     }
 

@@ -375,7 +375,7 @@ public class PlayerCharacter : Character
 
             case SecondaryButtonMode.ReplaceMelee:
             case SecondaryButtonMode.CollectMelee:
-                if (meleeWeapon.Data.type == MeleeType.Hand)
+                if (meleeWeapon.Data.type == MeleeWeaponType.Fist)
                 {
                     MapGenerator.Instance.ReturnMeleeWeapon(collectible.GetComponent<IdleMeleeWeapon>());
                     meleeWeapon.SetWeapon(collectible.GetComponent<IdleMeleeWeapon>().Data);

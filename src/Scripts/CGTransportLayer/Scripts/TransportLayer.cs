@@ -2,6 +2,8 @@ using DalraVo.GDPRService;
 using DalraVo.TransportLayer.Production;
 using System;
 using UnityEngine;
+using AdManager = DalraVo.TransportLayer.Development.AdManager;
+using NativeStore = DalraVo.TransportLayer.Development.NativeStore;
 
 namespace DalraVo.TransportLayer
 {

@@ -41,4 +41,5 @@ public class MapPrefabs
 	public bool Wall;
 		
 	public PrefabData[] 		PrefabData;
+	public int 					Mask { get { return (Weapon ? 1 << GameLayers.Weapon.Value : 0) | (Tree ? 1 << GameLayers.Tree.Value : 0) | (Box ? 1 << GameLayers.Box.Value : 0) | (Wall ? 1 << GameLayers.Wall.Value : 0); } }
 }

@@ -5,7 +5,7 @@ using DalraVo.Security;
 using UnityEngine;
 using UnityEngine.Networking;
 using System.IO;
-using TransportLayer;
+using DalraVo.TransportLayer;
 
 namespace DalraVo.TransportLayer.Production
 {
@@ -240,7 +240,7 @@ namespace DalraVo.TransportLayer.Production
                 }
 
                 Log (string.Format("Ad Url -> <color=cyan>cross-app-url : {0}</color>", url));
-                if(url != null){ NativeStore.OpenStore(url); }
+                if(url != null){ TransportLayer.NativeStore.OpenStore(url); }
             }
             clickSending = false;
         }

@@ -100,11 +100,11 @@ public class ZombieCharacter : Character
 
         if (Health <= 0 && shouldDead != IsAlive && enemy != null && enemy.Index == GameManager.Instance.playerCharacter.Index && isZombie)
         {
-            this.ScoreManager.TotalZombieKillCount += 1;
+            ScoreManager.TotalZombieKillCount += 1;
             NotificationScreen.Instance.PushNotification("You killed Zombie", string.Format("{0} star collected", 1));
             DalraVo.Currency.CurrencyManager.Instance.StarCurrency.Earn(1);
 
-            DalraVo.Achievement.AchievementSystem.Instance.CheckAchievement(DalraVo.Achievement.AchievementType.TotalZombieKillCount, this.ScoreManager.TotalZombieKillCount);
+            DalraVo.Achievement.AchievementSystem.Instance.CheckAchievement(DalraVo.Achievement.AchievementType.TotalZombieKillCount, ScoreManager.TotalZombieKillCount);
         }
     }
 

@@ -1,4 +1,4 @@
-using DalraVo.TransportLayer.TransportLayer;
+using DalraVo.TransportLayer;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -71,7 +71,7 @@ public class ShareScreenshotScreen : UIScreen
 
             AppTrackingAnalyticUtility.ShareScreenshotEvent();
 
-            ShareMediaManager.ShareOnInstagram(
+            TransportLayer.ShareMediaManager.ShareOnInstagram(
                 "Hey! Look at that awesome screenshot from #mobgio! ",
                 Utils.StorePageURL,
                 CaptureScreenshot.instance.ScreenshotWithScoreboardTexture,

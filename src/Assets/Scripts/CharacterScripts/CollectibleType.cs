@@ -1,0 +1,12 @@
+public enum CollectibleType
+{
+    None,
+    IdleMeleeWeapon,
+    IdleRangeWeapon,
+    AmmoBox,
+    HealthBox,
+    PowerUpBox,
+    EasterEgg,
+    GoldenEgg,
+    HalloweenCandy
+}

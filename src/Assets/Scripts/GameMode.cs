@@ -1,0 +1,6 @@
+public enum GameMode
+{
+    ClosingBorder,
+    Online,
+    SOLO
+}

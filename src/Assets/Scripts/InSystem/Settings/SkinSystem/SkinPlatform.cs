@@ -1,0 +1,7 @@
+public enum SkinPlatform
+{
+    Facebook,
+    Twitter,
+    Instagram,
+    Youtube
+}

@@ -1,0 +1,7 @@
+public enum SkinType
+{
+    MultipleSkin,
+    Condition,
+    Shareable,
+    CHANGING
+}

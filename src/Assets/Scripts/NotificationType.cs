@@ -1,0 +1,11 @@
+public enum NotificationType
+{
+    Kill,
+    Die,
+    Reload,
+    Ammo,
+    Health,
+    HealthFull,
+    CollectWeapon,
+    InventoryFull
+}

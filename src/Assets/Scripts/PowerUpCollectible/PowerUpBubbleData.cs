@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class PowerUpBubbleData
+{
+    public PowerUpType powerUpType;
+    public Sprite visual;
+}

@@ -1,0 +1,11 @@
+public enum SecondaryButtonMode
+{
+    None,
+    Switch,
+    CollectMelee,
+    CollectRange,
+    CollectSecondRange,
+    CollectBox,
+    ReplaceMelee,
+    ReplaceRange
+}

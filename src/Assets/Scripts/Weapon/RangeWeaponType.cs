@@ -1,0 +1,8 @@
+public enum RangeWeaponType
+{
+    MiniGun,
+    ShotGun,
+    Triple,
+    Laser,
+    Flame
+}

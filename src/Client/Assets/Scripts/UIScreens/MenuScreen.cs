@@ -1,0 +1,168 @@
+using DalraVo.TransportLayer;
+using System.Collections;
+using UnityEngine;
+using UnityEngine.UI;
+
+// The main menu: play (classic, or the running event when event play is on), start stronger after a rewarded video,
+// how to play, skins, achievements and the event-play switch. Its full-screen background also covers the map while
+// GameManager.MapCreating builds one.
+public class MenuScreen : UIScreen
+{
+    public Button playButton;
+    public Button startStrongerButton;
+    public Button howToPlayButton;
+    public Button skinsButton;
+    public Button achievementsButton;
+    public Toggle eventPlayToggle;
+
+    public Image backgroundImage;
+    public float backgroundFadeDuration = 0.5f;
+
+    private Coroutine backgroundLoadingRoutine;
+
+    private void Awake()
+    {
+        playButton.onClick.AddListener(Handle_PlayButton);
+        startStrongerButton.onClick.AddListener(Handle_StartStrongerButton);
+        howToPlayButton.onClick.AddListener(Handle_HowToPlayButton);
+        skinsButton.onClick.AddListener(Handle_SkinsButton);
+        achievementsButton.onClick.AddListener(Handle_AchievementsButton);
+        eventPlayToggle.onValueChanged.AddListener(Handle_EventPlayToggle);
+    }
+
+    protected override void OnEnable()
+    {
+        base.OnEnable();
+        TransportLayer.AdManager.OnRewardedVideoShowEvent += AdManager_OnStartStrongerAdWatched;
+    }
+
+    protected override void OnDisable()
+    {
+        base.OnDisable();
+        TransportLayer.AdManager.OnRewardedVideoShowEvent -= AdManager_OnStartStrongerAdWatched;
+    }
+
+    protected override void ShowScreen()
+    {
+        base.ShowScreen();
+
+        // The switch only means something while an event runs.
+        eventPlayToggle.gameObject.SetActive(ClownEvents.Instance.CurrentEvent.isEnable);
+        eventPlayToggle.SetIsOnWithoutNotify(GameManager.Instance.isEventPlayActive);
+    }
+
+    // Fades the background to the colour (opaque while a map is being built, transparent when it is done).
+    public void StartBackgroundLoading(Color color)
+    {
+        if (backgroundLoadingRoutine != null)
+        {
+            StopCoroutine(backgroundLoadingRoutine);
+            backgroundLoadingRoutine = null;
+        }
+
+        if (!gameObject.activeInHierarchy)
+        {
+            backgroundImage.color = color;
+            backgroundImage.gameObject.SetActive(color.a > 0f);
+            return;
+        }
+
+        backgroundLoadingRoutine = StartCoroutine(BackgroundLoadingRoutine(color));
+    }
+
+    private IEnumerator BackgroundLoadingRoutine(Color targetColor)
+    {
+        backgroundImage.gameObject.SetActive(true);
+
+        Color startColor = backgroundImage.color;
+        float elapsedTime = 0f;
+
+        while (elapsedTime < backgroundFadeDuration)
+        {
+            elapsedTime += Time.deltaTime;
+            backgroundImage.color = Color.Lerp(startColor, targetColor, elapsedTime / backgroundFadeDuration);
+            yield return null;
+        }
+
+        backgroundImage.color = targetColor;
+        backgroundImage.gameObject.SetActive(targetColor.a > 0f);
+        backgroundLoadingRoutine = null;
+    }
+
+    private void Handle_PlayButton()
+    {
+        StartMatch(false);
+    }
+
+    private void Handle_StartStrongerButton()
+    {
+        if (AdUtilities.HasRewardedVideo())
+        {
+            TransportLayer.AdManager.ShowRewardedVideo(AdUtilities.RewardedAdUnitId, AdUtilities.RewardedAd.StartStronger.ToString());
+        }
+    }
+
+    private void Handle_HowToPlayButton()
+    {
+        TutorialScreen.from = 0;
+        UIScreenController.Instance.OpenTutorialScreen();
+    }
+
+    private void Handle_SkinsButton()
+    {
+        UIScreenController.Instance.OpenSkinsScreen();
+    }
+
+    private void Handle_AchievementsButton()
+    {
+        UIScreenController.Instance.OpenAchievementScreen();
+    }
+
+    private void Handle_EventPlayToggle(bool isOn)
+    {
+        GameManager.Instance.isEventPlayActive = isOn;
+    }
+
+    private void AdManager_OnStartStrongerAdWatched(string adUnitId, string from, AdResult result)
+    {
+        if (from.Equals(AdUtilities.RewardedAd.StartStronger.ToString()) && result == AdResult.REWARD)
+        {
+            DataManager.TotalStartStrongerCount++;
+            StartMatch(true);
+        }
+    }
+
+    // A match on the running event's map when event play is on (counted as TrySkinPopup counts it), else a classic one.
+    private void StartMatch(bool isStartStronger)
+    {
+        SpecialEvent currentEvent = ClownEvents.Instance.CurrentEvent;
+
+        if (GameManager.Instance.isEventPlayActive && currentEvent.isEnable)
+        {
+            switch (currentEvent.EventName)
+            {
+                case "EasterEvent":
+                    ScoreManager.PlayEasterXTimes++;
+                    break;
+
+                case "HalloweenEvent":
+                    ScoreManager.PlayHalloweenXTimes++;
+                    break;
+
+                case "WinterEvent":
+                    ScoreManager.PlayWinterXTimes++;
+                    break;
+
+                default:
+                    break;
+            }
+
+            GameManager.Instance.EventPlay = true;
+            GameManager.Instance.StartGame(GameMode.ClosingBorder, isStartStronger, MapGenerator.Instance.GetMapType(currentEvent.EventName));
+        }
+        else
+        {
+            GameManager.Instance.StartGame(GameMode.ClosingBorder, isStartStronger, MapType.Classic);
+        }
+    }
+}

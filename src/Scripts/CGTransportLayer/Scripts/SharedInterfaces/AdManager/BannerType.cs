@@ -1,0 +1,7 @@
+namespace DalraVo.TransportLayer
+{
+    public enum BannerType
+    {
+        Size320x50
+    }
+}

@@ -1,0 +1,12 @@
+namespace DalraVo.TransportLayer
+{
+    /// <summary>
+    /// Kind of a catalog product; same values as UnityEngine.Purchasing.ProductType.
+    /// </summary>
+    public enum ProductType
+    {
+        Consumable,
+        NonConsumable,
+        Subscription
+    }
+}

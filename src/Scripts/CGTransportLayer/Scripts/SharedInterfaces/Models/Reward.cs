@@ -1,0 +1,11 @@
+using System;
+
+namespace DalraVo.TransportLayer
+{
+    [Serializable]
+    public class Reward
+    {
+        public string Label;
+        public int Amount;
+    }
+}

@@ -1,0 +1,9 @@
+namespace DalraVo.TransportLayer
+{
+    public enum CGOSNotificationPermission
+    {
+        NotDetermined,
+        Denied,
+        Authorized
+    }
+}

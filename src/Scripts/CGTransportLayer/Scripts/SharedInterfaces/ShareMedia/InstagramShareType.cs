@@ -1,0 +1,10 @@
+namespace DalraVo.TransportLayer
+{
+    public enum InstagramShareType
+    {
+        /// <summary>
+        /// The system's share sheet, with Instagram among the apps.
+        /// </summary>
+        CHOOSER
+    }
+}
