@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -276,7 +277,10 @@ namespace UnityEngine
             string json = Path.Combine(Root, path + ".json");
             string txt = Path.Combine(Root, path + ".txt");
             if (type == typeof(TextAsset) || type == null && File.Exists(txt))
-                return File.Exists(txt) ? new TextAsset(File.ReadAllText(txt)) { name = Path.GetFileName(path) } : null;
+            {
+                string file = File.Exists(txt) ? txt : json;
+                return File.Exists(file) ? new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) } : null;
+            }
             if (type == typeof(Sprite))
                 return Sprite.Blank(Path.GetFileName(path));
             if (type == null || !File.Exists(json)) return null;
@@ -284,6 +288,17 @@ namespace UnityEngine
             JsonUtility.FromJsonOverwrite(File.ReadAllText(json), asset);
             asset.name = Path.GetFileName(path);
             return asset;
+        }
+
+        /// <summary>Every asset of the type in a folder, in file name order.</summary>
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            string dir = Path.Combine(Root, path);
+            if (!Directory.Exists(dir)) return new T[0];
+            var assets = new List<T>();
+            foreach (var file in Directory.GetFiles(dir, "*.json").OrderBy(f => f, StringComparer.Ordinal))
+                assets.Add(Load<T>(Path.Combine(path, Path.GetFileNameWithoutExtension(file))));
+            return assets.ToArray();
         }
 
         public static ResourceRequest LoadAsync<T>(string path) where T : Object

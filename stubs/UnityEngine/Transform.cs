@@ -210,6 +210,24 @@ namespace UnityEngine
             if (wasActive != nowActive) Engine.ActiveChanged(gameObject, nowActive);
         }
 
+        /// <summary>Adding a RectTransform to an object replaces its Transform, keeping place and hierarchy.</summary>
+        internal RectTransform BecomeRect()
+        {
+            var rect = new RectTransform { m_LocalPosition = m_LocalPosition, m_LocalRotation = m_LocalRotation, m_LocalScale = m_LocalScale, gameObject = gameObject };
+            rect.parentTransform = parentTransform;
+            if (parentTransform != null) parentTransform.children[parentTransform.children.IndexOf(this)] = rect;
+            foreach (var c in children)
+            {
+                c.parentTransform = rect;
+                rect.children.Add(c);
+            }
+            var components = gameObject.components;
+            components[components.IndexOf(this)] = rect;
+            gameObject.transform = rect;
+            destroyed = true;
+            return rect;
+        }
+
         public Transform Find(string n)
         {
             var t = this;
