@@ -183,7 +183,7 @@ namespace Play
             var group = go.GetComponent<CanvasGroup>();
             if (group != null && group.alpha <= 0f) return;
             string text = go.GetComponent<Text>()?.text ?? go.GetComponent<TMPro.TMP_Text>()?.text;
-            bool button = go.GetComponent<Selectable>() != null;
+            bool button = go.GetComponent<Selectable>() is Selectable s && s.enabled;
             if (button || !string.IsNullOrEmpty(text))
                 sb.AppendLine((button ? "[button] " : "") + PathOf(go) + (string.IsNullOrEmpty(text) ? "" : ": " + text.Replace("\n", " ")));
             foreach (Transform child in t) ShowUi(child, sb);

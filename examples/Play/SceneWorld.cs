@@ -269,12 +269,14 @@ namespace Play
             range.weaponSprite = Draw(Obj("Sprite", range.transform), "RangeWeapon");
             range.pointer = Obj("Pointer", range.transform).transform;
             range.Set("weaponCollider", Box(range.gameObject, Vector2.one, true));
+            c.rangeWeapon = range;
 
             var melee = Obj("MeleeWeapon", body.transform).Add<MeleeWeaponHolder>();
             melee.owner = c;
             melee.weaponSprite = Draw(Obj("Sprite", melee.transform), "MeleeWeapon");
             melee.Set("weaponCollider", Box(melee.gameObject, Vector2.one, true));
             melee.animator = melee.gameObject.Animate(Controller("Attack", Clip("Attack", 0.4f, null, (0.2f, "GiveDamage"))));
+            c.meleeWeapon = melee;
 
             c.CharacterParts = Enumerable.Range(0, 5).Select(i => Draw(Obj("Part" + i, body.transform), "Part")).ToArray();
             c.RankBadge = Draw(Obj("RankBadge", body.transform), "RankBadge");

@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Reflection;
 
 namespace UnityEngine
@@ -32,11 +33,14 @@ namespace UnityEngine
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<(MonoBehaviour mb, string method, float at, float repeat)> invokes = new List<(MonoBehaviour, string, float, float)>();
         static readonly List<(Object obj, float at)> destroyQueue = new List<(Object, float)>();
-        static readonly Dictionary<(Type, string), MethodInfo> methodCache = new Dictionary<(Type, string), MethodInfo>();
+        static readonly Dictionary<Type, Dictionary<string, Message>> methodCache = new Dictionary<Type, Dictionary<string, Message>>();
         static readonly Dictionary<Type, int> orderCache = new Dictionary<Type, int>();
         static bool behavioursDirty;
         static long sequence;
         static int loading;
+
+        /// <summary>Changes whenever an object is activated, deactivated, enabled, disabled, reparented, added or destroyed.</summary>
+        internal static int Structure;
 
         /// <summary>Called each frame before Update: the host feeds its input here.</summary>
         public static event Action BeforeUpdate;
@@ -148,6 +152,7 @@ namespace UnityEngine
 
         internal static void Track(Component c)
         {
+            Structure++;
             if (c is Collider2D col) Physics2D.colliders.Add(col);
             if (c is Animator an) Animator.all.Add(an);
             if (!(c is MonoBehaviour mb)) return;
@@ -171,6 +176,7 @@ namespace UnityEngine
 
         internal static void ActiveChanged(GameObject go, bool active)
         {
+            Structure++;
             if (loading > 0) return;
             var list = new List<MonoBehaviour>();
             CollectBehaviours(go, list);
@@ -211,6 +217,7 @@ namespace UnityEngine
 
         internal static void EnabledChanged(Behaviour b)
         {
+            Structure++;
             if (!(b is MonoBehaviour mb) || loading > 0 || !mb.gameObject.activeInHierarchy) return;
             if (mb.enabled)
             {
@@ -251,45 +258,78 @@ namespace UnityEngine
             }
         }
 
+        static MonoBehaviour[] buffer = new MonoBehaviour[256];
+
         static void ForEachActive(string message)
         {
-            foreach (var mb in SortedBehaviours().ToArray())
+            var list = SortedBehaviours();
+            int n = list.Count;
+            if (buffer.Length < n) buffer = new MonoBehaviour[n * 2];
+            list.CopyTo(buffer);
+            for (int i = 0; i < n; i++)
             {
-                if (!mb.started || mb.destroyed || !mb.enabled || !mb.gameObject.activeInHierarchy) continue;
+                var mb = buffer[i];
+                if (!mb.started || mb.destroyed || !mb.enabled || FindMessage(mb.GetType(), message) == null || !mb.gameObject.activeInHierarchy) continue;
                 Send(mb, message, null);
             }
         }
 
-        internal static MethodInfo FindMethod(Type type, string name)
+        /// <summary>A message method found by name, with a compiled call: (target, argument) → result.</summary>
+        internal sealed class Message
         {
-            if (methodCache.TryGetValue((type, name), out var m)) return m;
+            public MethodInfo Method;
+            public Func<object, object, object> Call;
+        }
+
+        internal static MethodInfo FindMethod(Type type, string name) => FindMessage(type, name)?.Method;
+
+        static Message FindMessage(Type type, string name)
+        {
+            if (!methodCache.TryGetValue(type, out var methods)) methodCache[type] = methods = new Dictionary<string, Message>(StringComparer.Ordinal);
+            if (methods.TryGetValue(name, out var message)) return message;
+            MethodInfo m = null;
             for (var t = type; t != null && t != typeof(object); t = t.BaseType)
             {
                 m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .Where(x => x.Name == name && x.GetParameters().Length <= 1)
+                    .Where(x => x.Name == name && x.GetParameters().Length <= 1 && !x.IsGenericMethodDefinition)
                     .OrderBy(x => x.GetParameters().Length == 0 ? 1 : 0)
                     .FirstOrDefault();
                 if (m != null) break;
             }
-            methodCache[(type, name)] = m;
-            return m;
+            message = m == null ? null : new Message { Method = m, Call = Compile(m) };
+            methods[name] = message;
+            return message;
+        }
+
+        static Func<object, object, object> Compile(MethodInfo m)
+        {
+            var target = Expression.Parameter(typeof(object));
+            var arg = Expression.Parameter(typeof(object));
+            var ps = m.GetParameters();
+            var args = ps.Length == 0 ? new Expression[0] : new Expression[]
+            {
+                Expression.Condition(Expression.Equal(arg, Expression.Constant(null)), Expression.Default(ps[0].ParameterType), Expression.Convert(arg, ps[0].ParameterType)),
+            };
+            Expression call = Expression.Call(Expression.Convert(target, m.DeclaringType), m, args);
+            call = m.ReturnType == typeof(void)
+                ? Expression.Block(call, Expression.Constant(null))
+                : (Expression)Expression.Convert(call, typeof(object));
+            return Expression.Lambda<Func<object, object, object>>(call, target, arg).Compile();
         }
 
         /// <summary>Calls a message method on one object; a coroutine-returning message is started as a coroutine.</summary>
         internal static bool Send(Object target, string name, object arg)
         {
-            var m = FindMethod(target.GetType(), name);
-            if (m == null) return false;
-            var ps = m.GetParameters();
-            object[] args = ps.Length == 0 ? null : new[] { arg ?? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) };
+            var message = FindMessage(target.GetType(), name);
+            if (message == null) return false;
             object result;
             try
             {
-                result = m.Invoke(target, args);
+                result = message.Call(target, arg);
             }
-            catch (TargetInvocationException e)
+            catch (Exception e)
             {
-                Debug.LogException(e.InnerException);
+                Debug.LogException(e);
                 return true;
             }
             if (result is IEnumerator routine && target is MonoBehaviour mb) StartCoroutine(mb, routine);
@@ -344,10 +384,16 @@ namespace UnityEngine
             }
         }
 
+        static Coroutine[] running = new Coroutine[64];
+
         static void RunCoroutines(Func<Coroutine, bool> phase)
         {
-            foreach (var c in coroutines.ToArray())
+            int n = coroutines.Count;
+            if (running.Length < n) running = new Coroutine[n * 2];
+            coroutines.CopyTo(running);
+            for (int i = 0; i < n; i++)
             {
+                var c = running[i];
                 if (c.done || !phase(c)) continue;
                 if (c.owner.destroyed || !c.owner.gameObject.activeInHierarchy) { StopCoroutine(c.owner, c); continue; }
                 if (!Ready(c)) continue;
@@ -441,6 +487,7 @@ namespace UnityEngine
         internal static void DestroyNow(Object obj)
         {
             if (obj is null || obj.destroyed) return;
+            Structure++;
             if (obj is GameObject go)
             {
                 if (go.activeInHierarchy)

@@ -19,7 +19,17 @@ namespace UnityEngine
         public float drag;
         public float angularDrag = 0.05f;
         public float gravityScale = 1f;
-        public bool simulated = true;
+        [SerializeField] bool m_Simulated = true;
+
+        public bool simulated
+        {
+            get => m_Simulated;
+            set
+            {
+                m_Simulated = value;
+                Engine.Structure++;
+            }
+        }
         public bool freezeRotation;
         public RigidbodyType2D bodyType;
         public RigidbodyConstraints2D constraints;
@@ -152,7 +162,7 @@ namespace UnityEngine
         public static bool queriesHitTriggers = true;
         public static Vector2 gravity = Vector2.zero;
 
-        static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
+        static readonly bool[,] ignoredLayers = new bool[32, 32];
         static readonly Dictionary<(Collider2D, Collider2D), bool> contacts = new Dictionary<(Collider2D, Collider2D), bool>();
         internal static readonly List<Collider2D> colliders = new List<Collider2D>();
 
@@ -164,11 +174,11 @@ namespace UnityEngine
 
         public static void IgnoreLayerCollision(int a, int b, bool ignore = true)
         {
-            if (ignore) { ignoredLayers.Add((a, b)); ignoredLayers.Add((b, a)); }
-            else { ignoredLayers.Remove((a, b)); ignoredLayers.Remove((b, a)); }
+            ignoredLayers[a, b] = ignore;
+            ignoredLayers[b, a] = ignore;
         }
 
-        public static bool GetIgnoreLayerCollision(int a, int b) => ignoredLayers.Contains((a, b));
+        public static bool GetIgnoreLayerCollision(int a, int b) => ignoredLayers[a, b];
 
         // ---- shapes ----
 
@@ -189,7 +199,6 @@ namespace UnityEngine
                 c.shapeStamp = stamp;
                 c.worldScale = c.transform.lossyScale;
                 c.worldAngle = c.transform.eulerAngles.z;
-                c.body = c.GetComponentInParent<Rigidbody2D>();
             }
             c.worldCenter = c.transform.TransformPoint(c.offset);
             var s = c.worldScale;
@@ -302,21 +311,35 @@ namespace UnityEngine
 
         // ---- world ----
 
-        static bool Live(Collider2D c)
+        static readonly List<Collider2D> enabledColliders = new List<Collider2D>();
+        static int enabledStamp = -1;
+
+        /// <summary>Enabled colliders on active objects, with their rigidbodies; kept until the scene's structure changes.</summary>
+        static List<Collider2D> EnabledColliders()
         {
-            if (c.destroyed || !c.enabled || !c.gameObject.activeInHierarchy) return false;
-            ShapeOf(c);
-            var rb = c.body;
-            return rb == null || rb.simulated && !rb.destroyed;
+            if (enabledStamp == Engine.Structure) return enabledColliders;
+            colliders.RemoveAll(c => c.destroyed);
+            enabledColliders.Clear();
+            foreach (var c in colliders)
+            {
+                if (!c.enabled || !c.gameObject.activeInHierarchy) continue;
+                c.body = c.GetComponentInParent<Rigidbody2D>();
+                enabledColliders.Add(c);
+            }
+            enabledStamp = Engine.Structure;
+            return enabledColliders;
         }
+
+        static bool Simulated(Collider2D c) => c.body == null || c.body.simulated;
+
+        static readonly List<Collider2D> live = new List<Collider2D>();
 
         static List<Collider2D> LiveColliders()
         {
-            colliders.RemoveAll(c => c.destroyed);
-            var list = new List<Collider2D>();
-            foreach (var c in colliders)
-                if (Live(c)) list.Add(c);
-            return list;
+            live.Clear();
+            foreach (var c in EnabledColliders())
+                if (Simulated(c)) live.Add(c);
+            return live;
         }
 
         static bool InDepth(Collider2D c, float minDepth, float maxDepth)
@@ -325,16 +348,20 @@ namespace UnityEngine
             return z >= minDepth && z <= maxDepth;
         }
 
-        static IEnumerable<Collider2D> Query(Shape shape, int layerMask, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
+        static readonly List<Collider2D> found = new List<Collider2D>();
+
+        /// <summary>The colliders that overlap a shape; the list is reused by the next query.</summary>
+        static List<Collider2D> Query(Shape shape, int layerMask, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
         {
-            foreach (var c in LiveColliders())
+            found.Clear();
+            foreach (var c in EnabledColliders())
             {
                 if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
-                if (c.isTrigger && !queriesHitTriggers) continue;
+                if (c.isTrigger && !queriesHitTriggers || !Simulated(c)) continue;
                 if (!InDepth(c, minDepth, maxDepth)) continue;
-                if (Penetration(ShapeOf(c), shape, out _, out _))
-                    yield return c;
+                if (Penetration(ShapeOf(c), shape, out _, out _)) found.Add(c);
             }
+            return found;
         }
 
         public static Collider2D OverlapCircle(Vector2 point, float radius) => OverlapCircle(point, radius, DefaultRaycastLayers);
@@ -377,7 +404,7 @@ namespace UnityEngine
             direction = direction.normalized;
             if (float.IsInfinity(distance)) distance = 1000f;
             float step = Math.Max(0.05f, Math.Min(size.x, size.y) / 2f);
-            var candidates = LiveColliders().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0 && (!c.isTrigger || queriesHitTriggers)).ToList();
+            var candidates = EnabledColliders().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0 && (!c.isTrigger || queriesHitTriggers) && Simulated(c)).ToList();
             var found = new HashSet<Collider2D>();
             for (float d = 0f; ; d = Math.Min(d + step, distance))
             {
@@ -422,76 +449,98 @@ namespace UnityEngine
 
         const float Cell = 4f;
 
+        static readonly Dictionary<(int, int), List<int>> grid = new Dictionary<(int, int), List<int>>();
+        static readonly Dictionary<(Collider2D, Collider2D), bool> touching = new Dictionary<(Collider2D, Collider2D), bool>();
+        static readonly List<KeyValuePair<(Collider2D, Collider2D), bool>> ended = new List<KeyValuePair<(Collider2D, Collider2D), bool>>();
+
         internal static void Simulate()
         {
             float dt = Time.fixedDeltaTime;
+            var colliders = LiveColliders();
             var moved = new HashSet<Rigidbody2D>();
-            foreach (var c in LiveColliders())
+            foreach (var c in colliders)
             {
                 var rb = c.body;
                 if (rb == null || rb.bodyType == RigidbodyType2D.Static || !moved.Add(rb)) continue;
                 if (rb.velocity != Vector2.zero) rb.position += rb.velocity * dt;
                 if (rb.angularVelocity != 0f && !rb.freezeRotation) rb.rotation += rb.angularVelocity * dt;
             }
-            var colliders = LiveColliders();
 
-            // broad phase on a grid
-            var grid = new Dictionary<(int, int), List<int>>();
-            var shapes = new Shape[colliders.Count];
-            for (int i = 0; i < colliders.Count; i++)
+            // broad phase on a grid; a pair is tested only in the first cell both cover
+            foreach (var cell in grid.Values) cell.Clear();
+            int n = colliders.Count;
+            var shapes = new Shape[n];
+            var layers = new int[n];
+            var firstCell = new (int x, int y)[n];
+            for (int i = 0; i < n; i++)
             {
                 shapes[i] = ShapeOf(colliders[i]);
+                layers[i] = colliders[i].gameObject.layer;
                 Aabb(colliders[i], out var min, out var max);
-                for (int x = (int)Math.Floor(min.x / Cell); x <= (int)Math.Floor(max.x / Cell); x++)
-                    for (int y = (int)Math.Floor(min.y / Cell); y <= (int)Math.Floor(max.y / Cell); y++)
+                firstCell[i] = ((int)Math.Floor(min.x / Cell), (int)Math.Floor(min.y / Cell));
+                for (int x = firstCell[i].x; x <= (int)Math.Floor(max.x / Cell); x++)
+                    for (int y = firstCell[i].y; y <= (int)Math.Floor(max.y / Cell); y++)
                     {
                         if (!grid.TryGetValue((x, y), out var cell)) grid[(x, y)] = cell = new List<int>();
                         cell.Add(i);
                     }
             }
-            var seen = new HashSet<(int, int)>();
-            var now = new Dictionary<(Collider2D, Collider2D), bool>();
-            foreach (var cell in grid.Values)
+            touching.Clear();
+            foreach (var entry in grid)
             {
+                var cell = entry.Value;
+                if (cell.Count < 2) continue;
+                // a crowded cell (pooled objects parked together) goes by layer, so that a run of an ignored layer is skipped at once
+                if (cell.Count > 16) cell.Sort((a, b) => layers[a] != layers[b] ? layers[a].CompareTo(layers[b]) : a.CompareTo(b));
                 for (int i = 0; i < cell.Count; i++)
+                {
+                    int a = cell[i];
                     for (int j = i + 1; j < cell.Count; j++)
                     {
-                        int a = Math.Min(cell[i], cell[j]), b = Math.Max(cell[i], cell[j]);
-                        if (!seen.Add((a, b))) continue;
+                        int b = cell[j];
+                        if (ignoredLayers[layers[a], layers[b]])
+                        {
+                            int skipped = layers[b];
+                            while (j + 1 < cell.Count && layers[cell[j + 1]] == skipped) j++;
+                            continue;
+                        }
                         var ca = colliders[a];
                         var cb = colliders[b];
                         var ra = ca.body;
                         var rbB = cb.body;
                         if (ra == null && rbB == null) continue;
                         if (ra != null && ra == rbB) continue;
-                        if (ignoredLayers.Contains((ca.gameObject.layer, cb.gameObject.layer))) continue;
+                        if (Math.Max(firstCell[a].x, firstCell[b].x) != entry.Key.Item1 || Math.Max(firstCell[a].y, firstCell[b].y) != entry.Key.Item2) continue;
                         if (!Penetration(shapes[a], shapes[b], out var normal, out var depth)) continue;
                         bool trigger = ca.isTrigger || cb.isTrigger;
                         var key = ca.instanceId < cb.instanceId ? (ca, cb) : (cb, ca);
-                        now[key] = trigger;
+                        touching[key] = trigger;
                         if (!trigger) Separate(ra, rbB, normal, depth);
                     }
+                }
             }
 
-            foreach (var pair in now)
+            foreach (var pair in touching)
             {
                 var (a, b) = pair.Key;
                 if (contacts.ContainsKey(pair.Key))
                 {
-                    if (pair.Value) { Notify(a, b, "OnTriggerStay2D"); }
+                    if (pair.Value) Notify(a, b, "OnTriggerStay2D");
                 }
-                else if (pair.Value) { Notify(a, b, "OnTriggerEnter2D"); }
-                else { NotifyCollision(a, b); }
+                else if (pair.Value) Notify(a, b, "OnTriggerEnter2D");
+                else NotifyCollision(a, b);
             }
-            foreach (var pair in contacts.ToArray())
+            ended.Clear();
+            foreach (var pair in contacts)
+                if (!touching.ContainsKey(pair.Key)) ended.Add(pair);
+            foreach (var pair in ended)
             {
-                if (now.ContainsKey(pair.Key)) continue;
                 var (a, b) = pair.Key;
                 if (pair.Value) Notify(a, b, "OnTriggerExit2D");
                 else { Send(a, b, "OnCollisionExit2D", new Collision2D { collider = b, otherCollider = a }); Send(b, a, "OnCollisionExit2D", new Collision2D { collider = a, otherCollider = b }); }
             }
             contacts.Clear();
-            foreach (var pair in now) contacts[pair.Key] = pair.Value;
+            foreach (var pair in touching) contacts[pair.Key] = pair.Value;
         }
 
         static void Separate(Rigidbody2D a, Rigidbody2D b, Vector2 normal, float depth)
@@ -520,14 +569,20 @@ namespace UnityEngine
         /// <summary>Sends a message to the collider's object and, if different, to its rigidbody's object (only while active).</summary>
         static void Send(Collider2D self, Collider2D other, string message, object arg)
         {
-            var targets = new List<GameObject> { self.gameObject };
+            SendTo(self.gameObject, message, arg);
             var rb = self.body;
-            if (rb != null && rb.gameObject != self.gameObject) targets.Add(rb.gameObject);
-            foreach (var go in targets)
+            if (rb != null && rb.gameObject != self.gameObject) SendTo(rb.gameObject, message, arg);
+        }
+
+        static void SendTo(GameObject go, string message, object arg)
+        {
+            if (go.destroyed || !go.activeInHierarchy) return;
+            var components = go.components;
+            for (int i = 0; i < components.Count; i++)
             {
-                if (go.destroyed || !go.activeInHierarchy) continue;
-                foreach (var comp in go.components.ToArray())
-                    if (comp is MonoBehaviour mb && !mb.destroyed) Engine.Send(mb, message, arg);
+                if (!(components[i] is MonoBehaviour mb) || mb.destroyed || Engine.FindMethod(mb.GetType(), message) == null) continue;
+                Engine.Send(mb, message, arg);
+                if (components != go.components || i >= components.Count || components[i] != mb) break;
             }
         }
     }

@@ -199,6 +199,7 @@ namespace UnityEngine
             parentTransform = p;
             p?.children.Add(this);
             Changed();
+            Engine.Structure++;
             if (worldPositionStays)
             {
                 position = pos;
