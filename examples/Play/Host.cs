@@ -186,6 +186,10 @@ namespace Play
             bool button = go.GetComponent<Selectable>() is Selectable s && s.enabled;
             if (button || !string.IsNullOrEmpty(text))
                 sb.AppendLine((button ? "[button] " : "") + PathOf(go) + (string.IsNullOrEmpty(text) ? "" : ": " + text.Replace("\n", " ")));
+            if (go.GetComponent<Toggle>() is Toggle toggle)
+                sb.AppendLine($"[toggle] {PathOf(go)}: {(toggle.isOn ? "on" : "off")}");
+            if (go.GetComponent<Image>() is Image bar && bar.fillAmount < 1f)
+                sb.AppendLine($"[bar] {PathOf(go)}: {bar.fillAmount:F2}");
             foreach (Transform child in t) ShowUi(child, sb);
         }
     }
