@@ -53,7 +53,14 @@ namespace Play
         {
             var go = Ui(name, parent);
             go.SetActive(false);
-            return go.Add<T>().Wire();
+            var dialog = go.Add<T>();
+            foreach (var button in new[] { "positive", "negative", "neutral" })
+            {
+                if (dialog.GetType().GetField(button + "Button", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic) == null) continue;
+                var b = MakeButton(button + "Button", go.transform);
+                dialog.Set(button + "Button", b).Set(button + "ButtonText", Ui<Text>(button + "ButtonText", b.transform));
+            }
+            return dialog.Wire();
         }
     }
 }

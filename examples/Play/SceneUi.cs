@@ -275,11 +275,12 @@ namespace Play
             var menu = Screen<MenuScreen>("MenuScreen", canvas);
             StarPanel(menu.transform);
 
-            var iap = menu.gameObject.Add<IAPHandler>();
+            var utils = Obj("Utils", null).Add<Utils>();
+            utils.iapObjectContainer = Obj("IAP", utils.transform);
+            // Always awake, so that it hears the store come up; its buttons are on the menu.
+            var iap = utils.iapObjectContainer.Add<IAPHandler>();
             iap.NoAdsButton = MakeButton("NoAdsButton", menu.transform);
             iap.RestorePurchaseButton = MakeButton("RestorePurchaseButton", menu.transform);
-
-            var utils = Obj("Utils", null).Add<Utils>();
             utils.facebookButton = MakeButton("FacebookButton", menu.transform);
             utils.twitterButton = MakeButton("TwitterButton", menu.transform);
             utils.youtubeButton = MakeButton("YoutubeButton", menu.transform);
@@ -290,7 +291,6 @@ namespace Play
             utils.ytItem = shareable[SkinPlatform.Youtube];
             utils.insItem = shareable[SkinPlatform.Instagram];
             utils.gameAnalyticObject = Obj("GameAnalytics", utils.transform);
-            utils.iapObjectContainer = Obj("IAP", utils.transform);
 
             var flyer = Ui("EventFlyer", menu.transform);
             flyer.Animate(Controller("Idle", Loop("Idle", 1f), Clip("EventPopupOpen", 0.5f, "Idle"), Clip("EventPopupClose", 0.5f, "Idle")));

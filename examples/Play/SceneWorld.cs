@@ -252,7 +252,7 @@ namespace Play
             body.layer = GameLayers.Character.Value;
             body.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
             c.rigidbody = Body(body);
-            c.collider = Circle(body, 1.5f, false);
+            c.collider = Circle(body, 1.2f, false);
 
             var hit = Obj("HitBox", body.transform);
             hit.layer = GameLayers.HitBox.Value;

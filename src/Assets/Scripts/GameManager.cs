@@ -317,6 +317,7 @@ public class GameManager : MonoBehaviour
     public void FinishGame()
     {
         UIScreenController.Instance.OpenMenuScreen();
+        if (TransportLayer.AdManager.IsInterstitialReady(AdUtilities.InterstitalAdUnitId)) TransportLayer.AdManager.ShowInterstitialAd(AdUtilities.InterstitalAdUnitId);
     }
 
     public void ShowResult()

@@ -188,6 +188,8 @@ public class MapGenerator : MonoBehaviour
 
         yield return StartCoroutine(LocateObjectsRoutine(boxList, 0, boxList.Count, 5f, 1 << GameLayers.Box.Value | 1 << GameLayers.Weapon.Value));
         yield return StartCoroutine(LocateObjectsRoutine(idleWeaponList, 0, idleWeaponList.Count, 6f, 1 << GameLayers.Box.Value | 1 << GameLayers.Weapon.Value));
+        PowerUpPool.Instance.ResetPool();
+        PowerUpPool.Instance.SpreadOnMap();
 
         OnComplete?.Invoke();
     }

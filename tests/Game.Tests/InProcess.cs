@@ -1,0 +1,62 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Loader;
+using System.Threading;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The start (examples/Play) inside this process, for tests that look at the state behind the screen. The game and the
+    /// engine stand-in are loaded in a context of their own, so each instance starts with fresh statics, as a new process.
+    /// </summary>
+    public sealed class InProcess
+    {
+        sealed class GameContext : AssemblyLoadContext
+        {
+            static readonly string[] own = { "Play", "Game", "UnityEngine" };
+
+            public GameContext() : base(isCollectible: true) { }
+
+            protected override Assembly Load(AssemblyName name) =>
+                own.Contains(name.Name) ? LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll")) : null;
+        }
+
+        readonly GameContext context = new GameContext();
+        readonly dynamic host;
+
+        public StringWriter Output { get; } = new StringWriter();
+
+        public InProcess(Run run, bool online = true)
+        {
+            Directory.CreateDirectory(run.Data);
+            Environment.SetEnvironmentVariable("UNITY_DATA_PATH", run.Data);
+            Environment.SetEnvironmentVariable("UNITY_SERVER_URL", online ? Run.Server.Url.TrimEnd('/') : "http://127.0.0.1:9");
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+            Console.SetOut(Output);
+            Type("UnityEngine.Random").GetMethod("InitState").Invoke(null, new object[] { 7 });
+            Type("Play.Scene").GetMethod("Load").Invoke(null, null);
+            host = Activator.CreateInstance(Type("Play.Host"), Output);
+        }
+
+        public Type Type(string name) => context.Assemblies.Select(a => a.GetType(name)).FirstOrDefault(t => t != null)
+            ?? context.LoadFromAssemblyName(new AssemblyName(name.StartsWith("Play.") ? "Play" : name.StartsWith("UnityEngine") ? "UnityEngine" : "Game")).GetType(name, true);
+
+        /// <summary>A static field or property of a game type.</summary>
+        public dynamic Static(string type, string member)
+        {
+            var t = Type(type);
+            var flags = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+            return (dynamic)t.GetField(member, flags)?.GetValue(null) ?? t.GetProperty(member, flags).GetValue(null);
+        }
+
+        public void Play(params string[] commands)
+        {
+            foreach (var c in commands)
+                if (!host.Execute(c)) throw new InvalidOperationException(Output.ToString());
+            if (Output.ToString().Contains("Exception:")) throw new InvalidOperationException(Output.ToString());
+        }
+    }
+}
