@@ -52,6 +52,21 @@ namespace Game.Tests
             return (dynamic)t.GetField(member, flags)?.GetValue(null) ?? t.GetProperty(member, flags).GetValue(null);
         }
 
+        /// <summary>The active objects of a game type (UnityEngine.Object.FindObjectsOfType).</summary>
+        public dynamic[] All(string type)
+        {
+            var find = Type("UnityEngine.Object").GetMethods().First(m => m.Name == "FindObjectsOfType" && m.IsGenericMethod);
+            return ((Array)find.MakeGenericMethod(Type(type)).Invoke(null, null)).Cast<dynamic>().ToArray();
+        }
+
+        public dynamic Player => Static("GameManager", "Instance").playerCharacter;
+
+        /// <summary>The last "show" block of the output.</summary>
+        public string Screen => Output.ToString().Substring(Output.ToString().LastIndexOf("--- t=", StringComparison.Ordinal));
+
+        /// <summary>A Vector2 of the game's engine.</summary>
+        public dynamic Vector(float x, float y) => Activator.CreateInstance(Type("UnityEngine.Vector2"), x, y);
+
         public void Play(params string[] commands)
         {
             foreach (var c in commands)
