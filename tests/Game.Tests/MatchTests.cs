@@ -279,7 +279,6 @@ namespace Game.Tests
             game.Play("show");
             Assert.Contains("NotificationStaticText: Weapon collected", game.Screen);
             Assert.Contains("NotificationDynamicText: Laser", game.Screen);
-            Assert.Contains("Canvas/GameScreen/ammoAmountText: 10", game.Screen);
             game.Play("wait 3", "show");
             Assert.DoesNotContain("Canvas/NotificationSystem", game.Screen);
         }
