@@ -183,11 +183,13 @@ namespace Play
             var group = go.GetComponent<CanvasGroup>();
             if (group != null && group.alpha <= 0f) return;
             string text = go.GetComponent<Text>()?.text ?? go.GetComponent<TMPro.TMP_Text>()?.text;
-            bool button = go.GetComponent<Selectable>() is Selectable s && s.enabled;
+            bool button = go.GetComponent<Selectable>() is Selectable s && s.enabled && s.IsInteractable() && !(s is Slider);
             if (button || !string.IsNullOrEmpty(text))
                 sb.AppendLine((button ? "[button] " : "") + PathOf(go) + (string.IsNullOrEmpty(text) ? "" : ": " + text.Replace("\n", " ")));
             if (go.GetComponent<Toggle>() is Toggle toggle)
                 sb.AppendLine($"[toggle] {PathOf(go)}: {(toggle.isOn ? "on" : "off")}");
+            if (go.GetComponent<Slider>() is Slider slider)
+                sb.AppendLine($"[bar] {PathOf(go)}: {slider.value}/{slider.maxValue}");
             if (go.GetComponent<Image>() is Image bar && bar.fillAmount < 1f)
                 sb.AppendLine($"[bar] {PathOf(go)}: {bar.fillAmount:F2}");
             foreach (Transform child in t) ShowUi(child, sb);

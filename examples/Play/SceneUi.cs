@@ -85,7 +85,7 @@ namespace Play
         {
             var go = Ui(name, canvas);
             go.SetActive(false);
-            go.Animate(Controller("Idle", Loop("Idle", 1f), Clip("SpinFree", 2f), Clip("SpinAd0", 2f), Clip("SpinAd1", 2f), Clip("SpinAd2", 2f)));
+            go.Animate(Controller("Idle", new[] { Loop("Idle", 1f), Clip("SpinFree", 2f) }.Concat(Enumerable.Range(0, 7).Select(i => Clip("SpinAd" + i, 2f))).ToArray()));
             return go.Add<T>().Wire();
         }
 
@@ -180,6 +180,10 @@ namespace Play
             var go = Ui("AchievementScreen", canvas);
             go.SetActive(false);
             var screen = go.Add<AchievementScreen>();
+            screen.WebGlLock = Hidden(Ui("WebGlLock", go.transform));
+            screen.LockClose = MakeButton("LockClose", screen.WebGlLock.transform);
+            screen.googlePlayButton = MakeButton("googlePlayButton", screen.WebGlLock.transform);
+            screen.appStoreButton = MakeButton("appStoreButton", screen.WebGlLock.transform);
 
             var ranking = Ui("RankingPanel", go.transform).Add<RankingPanel>();
             ranking.RankLightAnim = Ui("RankLight", ranking.transform, typeof(CanvasGroup)).Animate(Controller("Idle", Loop("Idle", 1f), Clip("LightOpen", 1f, "Idle")));

@@ -20,6 +20,7 @@ namespace Play
         static void BuildManagers()
         {
             values = Obj("Values", null).Add<Values>();
+            Obj("UI", null).Add<UI>();
 
             var events = ScriptableObject.CreateInstance<EventData>();
             events.Events = Resources.LoadAll<EventData>("Events").SelectMany(e => e.Events).ToList();
@@ -71,6 +72,7 @@ namespace Play
             foreach (var w in gm.MeleeWeapons) FillSprites(w, w.type.ToString());
             foreach (var w in gm.RangeWeapons) FillSprites(w, w.type.ToString());
             gm.MapSprite = Draw(Obj("Map", null), "Map");
+            gm.MapSprite.gameObject.Add<EventColorChanger>().EventUiColor = new Color(0.85f, 0.93f, 1f);
             gm.Confetti = Obj("Confetti", null);
             gm.Confetti.SetActive(false);
             var area = Obj("ClosingArea", null, typeof(MeshFilter), typeof(MeshRenderer)).Add<ClosingArea>();
@@ -331,7 +333,9 @@ namespace Play
             yeti.perception = yeti.rigidbody.gameObject.Add<YetiPerception>().Set("owner", yeti);
             yeti.TargetPoint = Draw(Obj("TargetPoint", yeti.rigidbody.transform), "TargetPoint");
             yeti.YetiAnimator = yeti.CharacterAnimator;
+            // The yeti's snow ball, thrown when it attacks; nothing tames a yeti in this version, so it stays in hand.
             var ball = Obj("SnowBall", yeti.rigidbody.transform);
+            ball.SetActive(false);
             Circle(ball, 1f, true);
             ball.Add<SnowBall>().owner = yeti;
             Obj("YetiManager", null).Add<YetiManager>().prefab = yeti;

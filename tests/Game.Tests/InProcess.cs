@@ -29,7 +29,12 @@ namespace Game.Tests
 
         public StringWriter Output { get; } = new StringWriter();
 
-        public InProcess(Run run, bool online = true)
+        /// <summary>
+        /// Starts the game. <paramref name="currentEvent"/>, when given, is the only event, running from yesterday to
+        /// tomorrow, or a month ago when not <paramref name="running"/> (the game's events follow the clock; the data
+        /// is a copy of src/Resources with that event).
+        /// </summary>
+        public InProcess(Run run, bool online = true, string currentEvent = null, bool running = true)
         {
             Directory.CreateDirectory(run.Data);
             Environment.SetEnvironmentVariable("UNITY_DATA_PATH", run.Data);
@@ -37,8 +42,24 @@ namespace Game.Tests
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
             Console.SetOut(Output);
             Type("UnityEngine.Random").GetMethod("InitState").Invoke(null, new object[] { 7 });
+            if (currentEvent != null) Type("UnityEngine.Resources").GetProperty("Root").SetValue(null, Resources(run, currentEvent, running ? 0 : -30));
             Type("Play.Scene").GetMethod("Load").Invoke(null, null);
             host = Activator.CreateInstance(Type("Play.Host"), Output);
+        }
+
+        static string Resources(Run run, string currentEvent, int shift)
+        {
+            string source = Path.Combine(AppContext.BaseDirectory, "Resources"), root = Path.Combine(run.Data, "Resources");
+            foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(root, Path.GetRelativePath(source, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target, true);
+            }
+            string day(int offset) => DateTime.Now.AddDays(shift + offset).ToString("M/d/yyyy", CultureInfo.InvariantCulture);
+            File.WriteAllText(Path.Combine(root, "Events", "EventData.json"),
+                $"{{ \"Events\": [ {{ \"EventName\": \"{currentEvent}\", \"StartDate\": \"{day(-1)}\", \"EndDate\": \"{day(1)}\", \"isEnable\": true }} ] }}");
+            return root;
         }
 
         public Type Type(string name) => context.Assemblies.Select(a => a.GetType(name)).FirstOrDefault(t => t != null)

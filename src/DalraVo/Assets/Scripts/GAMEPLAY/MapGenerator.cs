@@ -180,6 +180,7 @@ public class MapGenerator : MonoBehaviour
             {
                 foreach (var mapPrefabs in mapData.MapObjects)
                 {
+                    if (mapPrefabs.DisableAutoLocate) continue;
                     string name = mapData.MapType.ToString() + mapPrefabs.ObjectName;
                     yield return StartCoroutine(LocateObjectsRoutine(MapObjectsList[name], 0, MapObjectsList[name].Count, mapPrefabs.Radius, mapPrefabs.Mask));
                 }
