@@ -88,6 +88,13 @@ namespace Game.Tests
         /// <summary>A Vector2 of the game's engine.</summary>
         public dynamic Vector(float x, float y) => Activator.CreateInstance(Type("UnityEngine.Vector2"), x, y);
 
+        /// <summary>Runs frames until the screen controller shows the screen (at most 30 s of game time).</summary>
+        public void Until(string screen)
+        {
+            for (int i = 0; i < 60 && Static("UIScreenController", "Instance").CurrentScreenType.ToString() != screen; i++) Play("wait 0.5");
+            if (Static("UIScreenController", "Instance").CurrentScreenType.ToString() != screen) throw new InvalidOperationException("no " + screen + " screen");
+        }
+
         public void Play(params string[] commands)
         {
             foreach (var c in commands)

@@ -12,7 +12,9 @@ namespace Game.Tests
         static InProcess Match()
         {
             var game = new InProcess(new Run(), online: false);
-            game.Play(Run.FirstMatch);
+            game.Play("wait 1", "tap Canvas/FirstScreen/playButton", "tap Canvas/TutorialScreen/ActionButton");
+            game.Until("Game");
+            game.Play("wait 1");
             return game;
         }
 
@@ -98,17 +100,19 @@ namespace Game.Tests
             Assert.Equal(90, (int)bot.Health);
             Assert.NotEmpty(game.All("Blood"));
 
+            foreach (var other in game.All("AICharacter").Where(b => b != bot)) other.position = game.Vector(-500f, -500f);
             foreach (var type in new[] { "MiniGun", "ShotGun", "Triple", "Laser", "Flame" })
             {
                 Onto(game, GroundWeapon(game, type));
                 Assert.Equal(type, (string)player.rangeWeapon.Weapon.Data.name);
-                var target = NearestBot(game);
+                var target = game.All("AICharacter").First(b => (bool)b.IsAlive);
+                target.AddHealth(100);
                 Beside(game, target, 4f, 0f);
                 int health = target.Health;
                 int ammo = player.rangeWeapon.Weapon.Data.ammo;
                 game.Play($"hold {Hud}PrimaryButton", "wait 1.2", "show", $"release {Hud}PrimaryButton");
                 Assert.True((int)player.rangeWeapon.Weapon.Data.ammo < ammo, type);
-                Assert.True((int)target.Health < health || !(bool)target.IsAlive, type);
+                Assert.True((int)target.Health < health, type);
                 Assert.Contains($"Canvas/GameScreen/ammoAmountText: {player.rangeWeapon.Weapon.Data.ammo}", game.Screen);
                 Assert.Contains($"{Hud}ReloadCoolDown/ammoText", game.Screen);
                 player.rangeWeapon.DropWeapon();

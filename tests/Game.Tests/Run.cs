@@ -66,6 +66,6 @@ namespace Game.Tests
         public string Screen => Output.Substring(Output.LastIndexOf("--- t=", StringComparison.Ordinal));
 
         /// <summary>Commands that take a new player from the First screen into a Classic match.</summary>
-        public static readonly string[] FirstMatch = { "wait 1", "tap Canvas/FirstScreen/playButton", "tap Canvas/TutorialScreen/ActionButton", "wait 4" };
+        public static readonly string[] FirstMatch = { "wait 1", "tap Canvas/FirstScreen/playButton", "tap Canvas/TutorialScreen/ActionButton", "wait 6" };
     }
 }

@@ -326,6 +326,7 @@ public class Utils : MonoBehaviour
 
     public IEnumerator OpenFacebookPageRoutine()
     {
+        Application.OpenURL(facebookPageURL);
         facebookPageOppening = true;
         leftApp = false;
         
@@ -348,6 +349,7 @@ public class Utils : MonoBehaviour
 
     public IEnumerator OpenTwitterPageRoutine()
     {
+        Application.OpenURL(twitterPageURL);
         twitterOppening = true;
         leftApp = false;
         
@@ -370,6 +372,7 @@ public class Utils : MonoBehaviour
     
     public IEnumerator OpenYoutubePageRoutine()
     {
+        Application.OpenURL(youtubePageURL);
         youtubeOppening = true;
         leftApp = false;
         
@@ -392,6 +395,7 @@ public class Utils : MonoBehaviour
 
     public IEnumerator OpenInstagramPageRoutine()
     {
+        Application.OpenURL(instagramPageURL);
         instagramOppening = true;
         leftApp = false;
         

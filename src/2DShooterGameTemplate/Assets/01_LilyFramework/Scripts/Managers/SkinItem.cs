@@ -465,6 +465,7 @@ public class SkinItem : MonoBehaviour
 
     IEnumerator OpenFacebookPageRoutine()
     {
+        Application.OpenURL(Utils.FacebookPageURL);
         pageOpening = true;
         leftApp = false;
         yield return new WaitForSeconds(0.75f);
@@ -486,6 +487,7 @@ public class SkinItem : MonoBehaviour
 
     IEnumerator OpenTwitterPageRoutine()
     {
+        Application.OpenURL(Utils.TwitterPageURL);
         pageOpening = true;
         leftApp = false;
         yield return new WaitForSeconds(0.75f);
@@ -506,6 +508,7 @@ public class SkinItem : MonoBehaviour
 
     IEnumerator OpenYoutubePageRoutine()
     {
+        Application.OpenURL(Utils.YoutubePageURL);
         pageOpening = true;
         leftApp = false;
         yield return new WaitForSeconds(0.75f);
@@ -526,6 +529,7 @@ public class SkinItem : MonoBehaviour
 
     IEnumerator OpenInstagramPageRoutine()
     {
+        Application.OpenURL(Utils.InstagramPageURL);
         pageOpening = true;
         leftApp = false;
         yield return new WaitForSeconds(0.75f);
