@@ -113,6 +113,8 @@ namespace Game.Tests
             game.Play("tap Canvas/ResultScreen/Close", "wait 0.5");
             Assert.Equal("Congrats", Screen(game));
             Assert.Same(Skin(game, 1).SkinSprites.skin, game.Static("UIScreenController", "Instance").congratsScreen.skinHead.sprite);
+            game.Play("tap Canvas/CongratsScreen/instagramButton", "wait 1");
+            Assert.Single(Directory.GetFiles(Path.Combine((string)game.Type("UnityEngine.Application").GetProperty("persistentDataPath").GetValue(null), "Share"), "*.png"));
             game.Play("tap Canvas/CongratsScreen/closeButton");
             Assert.Same(Skin(game, 3).SkinSprites.skin, game.Static("UIScreenController", "Instance").congratsScreen.skinHead.sprite);
             game.Play("tap Canvas/CongratsScreen/closeButton");
