@@ -52,9 +52,6 @@ namespace UnityEngine
         public float normalizedTime { get; internal set; }
         public float speed { get; internal set; }
         public bool loop { get; internal set; }
-        public int shortNameHash => Animator.StringToHash(stateName ?? "");
-        public int fullPathHash => shortNameHash;
-        public bool IsName(string name) => stateName == name;
     }
 
     public class Animator : Behaviour
@@ -63,16 +60,9 @@ namespace UnityEngine
 
         public RuntimeAnimatorController runtimeAnimatorController;
         public float speed = 1f;
-        public bool applyRootMotion;
 
-        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        readonly Dictionary<string, int> ints = new Dictionary<string, int>();
-        readonly HashSet<string> triggers = new HashSet<string>();
         string state;
         float stateTime;
-
-        public static int StringToHash(string name) => name.GetHashCode();
 
         public void Play(string stateName) => Play(stateName, -1, float.NegativeInfinity);
 
@@ -85,22 +75,9 @@ namespace UnityEngine
             stateTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime * (clip?.length ?? 0f);
         }
 
-        public void CrossFade(string stateName, float duration) => Play(stateName, -1, 0f);
-
-        public void SetFloat(string name, float value) => floats[name] = value;
-        public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
-        public void SetBool(string name, bool value) => bools[name] = value;
-        public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
-        public void SetInteger(string name, int value) => ints[name] = value;
-        public int GetInteger(string name) => ints.TryGetValue(name, out var v) ? v : 0;
-        public void SetTrigger(string name) => triggers.Add(name);
-        public void ResetTrigger(string name) => triggers.Remove(name);
-
-        public void Rebind()
-        {
-            state = null;
-            stateTime = 0f;
-        }
+        // The stand-in's controllers have no transitions driven by parameters, so parameters are taken and not kept.
+        public void SetFloat(string name, float value) { }
+        public void SetBool(string name, bool value) { }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
         {

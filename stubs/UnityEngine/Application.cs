@@ -14,8 +14,6 @@ namespace UnityEngine
         /// <summary>Errors and exceptions logged since the last reset; hosts and tests read it.</summary>
         public static int ErrorCount { get; set; }
 
-        public static bool isDebugBuild => true;
-
         public static void Log(object message) => Console.WriteLine(message);
         public static void Log(object message, Object context) => Log(message);
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
@@ -36,8 +34,6 @@ namespace UnityEngine
     public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor, WebGLPlayer }
 
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-
-    public enum SystemLanguage { English, Turkish, Unknown }
 
     public static class Application
     {
@@ -66,17 +62,11 @@ namespace UnityEngine
             }
         }
 
-        public static string temporaryCachePath => Path.Combine(persistentDataPath, "cache");
-        public static string dataPathValue => AppContext.BaseDirectory;
         public static RuntimePlatform platform => RuntimePlatform.Android;
-        public static bool isEditor => false;
-        public static bool isMobilePlatform => true;
         public static bool isPlaying => true;
         public static string identifier => "com.midavel.io.clone";
         public static string version => "1.0";
         public static string unityVersion => "2019.4";
-        public static string productName => "RoyalMobIO";
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
         public static int targetFrameRate { get; set; } = 60;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
@@ -99,8 +89,6 @@ namespace UnityEngine
             callback(id, true, null);
             return true;
         }
-
-        public static void Quit() => PlayerPrefs.Save();
     }
 
     public static class SystemInfo
@@ -117,14 +105,12 @@ namespace UnityEngine
 
         public static string operatingSystem => Environment.OSVersion.ToString();
         public static string deviceModel => "StandIn Device";
-        public static string deviceName => "StandIn";
     }
 
     public static class Screen
     {
         public static int width { get; set; } = 1920;
         public static int height { get; set; } = 1080;
-        public static float dpi => 320f;
     }
 
     /// <summary>PlayerPrefs kept in PlayerPrefs.json under Application.persistentDataPath, written at the end of each frame and on Save.</summary>
@@ -178,12 +164,6 @@ namespace UnityEngine
             if (Values.Remove(key)) dirty = true;
         }
 
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            dirty = true;
-        }
-
         public static void SetInt(string key, int value) { Values[key] = value; dirty = true; }
         public static void SetFloat(string key, float value) { Values[key] = value; dirty = true; }
         public static void SetString(string key, string value) { Values[key] = value ?? ""; dirty = true; }
@@ -216,8 +196,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue) => Values.TryGetValue(key, out var v) ? v : defaultValue;
 
         public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var v) && int.TryParse(v, out int i) ? i : defaultValue;
-
-        public static bool GetBool(string key, bool defaultValue = false) => Values.TryGetValue(key, out var v) && bool.TryParse(v, out bool b) ? b : defaultValue;
 
         public static float GetFloat(string key, float defaultValue = 0f) => Values.TryGetValue(key, out var v) && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : defaultValue;
 
@@ -307,7 +285,5 @@ namespace UnityEngine
             r.Complete();
             return r;
         }
-
-        public static void UnloadUnusedAssets() { }
     }
 }

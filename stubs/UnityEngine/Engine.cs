@@ -14,12 +14,9 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; } = Engine.FrameTime;
         public static float fixedDeltaTime { get; set; } = Engine.FrameTime;
-        public static float fixedTime => time;
         public static float unscaledTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; } = Engine.FrameTime;
         public static float realtimeSinceStartup => unscaledTime;
-        public static float timeSinceLevelLoad => time;
-        public static float smoothDeltaTime => deltaTime;
         public static int frameCount { get; internal set; }
         public static float timeScale { get; set; } = 1f;
     }
@@ -69,7 +66,7 @@ namespace UnityEngine
                 var pending = behaviours.Where(b => !b.awoken && !b.destroyed && b.gameObject.activeInHierarchy)
                     .OrderBy(b => b.order).ThenBy(b => b.sequence).ToList();
                 foreach (var mb in pending) Wake(mb);
-                FlushDestroyed(false);
+                FlushDestroyed();
             }
         }
 
@@ -114,7 +111,7 @@ namespace UnityEngine
             Animator.UpdateAll();
             ForEachActive("LateUpdate");
             RunCoroutines(c => c.waitFor is WaitForEndOfFrame);
-            FlushDestroyed(true);
+            FlushDestroyed();
             PlayerPrefs.Flush();
         }
 
@@ -473,12 +470,11 @@ namespace UnityEngine
             destroyQueue.Add((obj, Time.time + t));
         }
 
-        static void FlushDestroyed(bool timed)
+        static void FlushDestroyed()
         {
             foreach (var d in destroyQueue.ToArray())
             {
-                if (timed && d.at > Time.time) continue;
-                if (!timed && d.at > Time.time) continue;
+                if (d.at > Time.time) continue;
                 destroyQueue.Remove(d);
                 DestroyNow(d.obj);
             }
@@ -490,11 +486,7 @@ namespace UnityEngine
             Structure++;
             if (obj is GameObject go)
             {
-                if (go.activeInHierarchy)
-                {
-                    bool was = go.activeSelfValue;
-                    ActiveChanged(go, false);
-                }
+                if (go.activeInHierarchy) ActiveChanged(go, false);
                 var list = new List<MonoBehaviour>();
                 CollectBehaviours(go, list);
                 foreach (var mb in list)

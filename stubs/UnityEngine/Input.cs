@@ -21,7 +21,6 @@ namespace UnityEngine
     {
         static readonly List<Touch> active = new List<Touch>();
 
-        public static bool multiTouchEnabled { get; set; } = true;
         public static int touchCount => active.Count;
         public static Touch[] touches => active.ToArray();
         public static Touch GetTouch(int index) => active[index];
@@ -32,10 +31,7 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => false;
         public static bool GetKeyDown(KeyCode key) => false;
         public static bool GetKeyUp(KeyCode key) => false;
-        public static bool GetButton(string name) => false;
         public static float GetAxis(string name) => 0f;
-        public static bool anyKey => active.Count > 0;
-        public static bool anyKeyDown => active.Any(t => t.phase == TouchPhase.Began);
 
         /// <summary>Host: a finger touches the screen; returns its index in Input.touches.</summary>
         public static int Press(int fingerId, Vector2 position)

@@ -14,7 +14,6 @@ namespace UnityEngine.Networking
     public class UploadHandler : IDisposable
     {
         public byte[] data { get; protected set; }
-        public string contentType { get; set; }
         public void Dispose() { }
     }
 
@@ -55,10 +54,7 @@ namespace UnityEngine.Networking
     public class UnityWebRequest : IDisposable
     {
         public const string kHttpVerbGET = "GET";
-        public const string kHttpVerbHEAD = "HEAD";
         public const string kHttpVerbPOST = "POST";
-        public const string kHttpVerbPUT = "PUT";
-        public const string kHttpVerbCREATE = "CREATE";
         public const string kHttpVerbDELETE = "DELETE";
 
         public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
@@ -79,7 +75,6 @@ namespace UnityEngine.Networking
         public bool isNetworkError { get; private set; }
         public bool isHttpError => responseCode >= 400;
         public Result result => !isDone ? Result.InProgress : isNetworkError ? Result.ConnectionError : isHttpError ? Result.ProtocolError : Result.Success;
-        public float downloadProgress => isDone ? 1f : 0f;
 
         public UnityWebRequest() : this(null, kHttpVerbGET) { }
 
@@ -102,10 +97,6 @@ namespace UnityEngine.Networking
         public static UnityWebRequest Delete(string url) => new UnityWebRequest(url, kHttpVerbDELETE);
 
         public void SetRequestHeader(string name, string value) => headers[name] = value;
-
-        public string GetResponseHeader(string name) => responseHeaders.TryGetValue(name, out var v) ? v : null;
-
-        public Dictionary<string, string> GetResponseHeaders() => responseHeaders;
 
         [Obsolete("Use SendWebRequest")]
         public UnityWebRequestAsyncOperation Send() => SendWebRequest();
@@ -182,8 +173,6 @@ namespace UnityEngine.Networking
         }
 
         internal void Wait() => task?.Wait();
-
-        public void Abort() { }
 
         public void Dispose() { }
     }

@@ -22,10 +22,6 @@ namespace UnityEngine
 
         internal string objectNameValue => objectName;
 
-        public HideFlags hideFlags { get; set; }
-
-        public int GetInstanceID() => instanceId;
-
         public override string ToString() => name ?? GetType().Name;
 
         public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
@@ -81,7 +77,6 @@ namespace UnityEngine
     }
 
     [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
@@ -141,8 +136,6 @@ namespace UnityEngine
                 return p == null || p.gameObject.activeInHierarchy;
             }
         }
-
-        public Scene scene => default;
 
         public void SetActive(bool value)
         {
@@ -255,16 +248,8 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-
-        public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-
         public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.AllGameObjects().Where(g => g.activeInHierarchy && g.tagValue == tag).ToArray();
-
-        public static GameObject CreatePrimitive(PrimitiveType type) => new GameObject(type.ToString());
     }
-
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
     public class Component : Object
     {
@@ -339,8 +324,6 @@ namespace UnityEngine
         internal int order;
         internal long sequence;
 
-        public bool useGUILayout { get; set; } = true;
-
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
 
         public Coroutine StartCoroutine(string methodName)
@@ -357,15 +340,11 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) => Engine.Invoke(this, methodName, time, -1f);
 
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.Invoke(this, methodName, time, repeatRate);
-
         public void CancelInvoke() => Engine.CancelInvoke(this, null);
 
         public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
 
         public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object
@@ -439,19 +418,12 @@ namespace UnityEngine
         internal virtual bool Done => done;
         public bool isDone => Done;
         public float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed;
         internal void Complete()
         {
             done = true;
             completed?.Invoke(this);
         }
-    }
-
-    public struct Scene
-    {
-        public string name => "Main";
-        public bool isLoaded => true;
     }
 
     // Attributes the scripts carry for the editor: no behaviour here, except SerializeField (read by Instantiate and JsonUtility).
@@ -473,10 +445,8 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public static class SceneManager
-    {
-        public static Scene GetActiveScene() => default;
-    }
+    // GameManager imports this namespace but calls nothing in it.
+    public static class SceneManager { }
 }
 
 namespace UnityEngine.Serialization

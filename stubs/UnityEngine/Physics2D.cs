@@ -8,16 +8,12 @@ namespace UnityEngine
 {
     public enum RigidbodyType2D { Dynamic, Kinematic, Static }
     public enum ForceMode2D { Force, Impulse }
-    public enum RigidbodyInterpolation2D { None, Interpolate, Extrapolate }
-    [Flags] public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4, FreezePosition = 3, FreezeAll = 7 }
 
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
         public float angularVelocity;
         public float mass = 1f;
-        public float drag;
-        public float angularDrag = 0.05f;
         public float gravityScale = 1f;
         [SerializeField] bool m_Simulated = true;
 
@@ -32,14 +28,6 @@ namespace UnityEngine
         }
         public bool freezeRotation;
         public RigidbodyType2D bodyType;
-        public RigidbodyConstraints2D constraints;
-        public RigidbodyInterpolation2D interpolation;
-
-        public bool isKinematic
-        {
-            get => bodyType == RigidbodyType2D.Kinematic;
-            set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic;
-        }
 
         public Vector2 position
         {
@@ -53,24 +41,15 @@ namespace UnityEngine
             set => transform.rotation = Quaternion.Euler(0, 0, value);
         }
 
-        public void MovePosition(Vector2 p) => position = p;
-
-        public void MoveRotation(float angle) => rotation = angle;
-
         public void AddForce(Vector2 force) => AddForce(force, ForceMode2D.Force);
 
         public void AddForce(Vector2 force, ForceMode2D mode) => velocity += mode == ForceMode2D.Impulse ? force / mass : force / mass * Time.fixedDeltaTime;
-
-        public void Sleep() { }
-
-        public void WakeUp() { }
     }
 
     public abstract class Collider2D : Behaviour
     {
         public Vector2 offset;
         public bool isTrigger;
-        public bool usedByEffector;
 
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
 
@@ -103,7 +82,6 @@ namespace UnityEngine
     {
         public Vector2 size = Vector2.one;
         public float edgeRadius;
-        public bool autoTiling;
     }
 
     public class Collision2D
@@ -113,7 +91,6 @@ namespace UnityEngine
         public Rigidbody2D rigidbody => collider.attachedRigidbody;
         public GameObject gameObject => collider.gameObject;
         public Transform transform => collider.transform;
-        public Vector2 relativeVelocity { get; internal set; }
     }
 
     public struct RaycastHit2D
@@ -141,26 +118,12 @@ namespace UnityEngine
         };
 
         /// <summary>Layer names are project settings; the host names its layers here.</summary>
-        public static void Define(string name, int layer) => layers[name] = layer;
-
-        public static int NameToLayer(string name) => layers.TryGetValue(name, out int l) ? l : -1;
-
-        public static string LayerToName(int layer) => layers.FirstOrDefault(p => p.Value == layer).Key ?? "";
-
-        public static int GetMask(params string[] names)
-        {
-            int m = 0;
-            foreach (var n in names) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-            return m;
-        }
     }
 
     public static class Physics2D
     {
         public const int DefaultRaycastLayers = -5;
-        public const int AllLayers = -1;
         public static bool queriesHitTriggers = true;
-        public static Vector2 gravity = Vector2.zero;
 
         static readonly bool[,] ignoredLayers = new bool[32, 32];
         static readonly Dictionary<(Collider2D, Collider2D), bool> contacts = new Dictionary<(Collider2D, Collider2D), bool>();
@@ -177,8 +140,6 @@ namespace UnityEngine
             ignoredLayers[a, b] = ignore;
             ignoredLayers[b, a] = ignore;
         }
-
-        public static bool GetIgnoreLayerCollision(int a, int b) => ignoredLayers[a, b];
 
         // ---- shapes ----
 
@@ -371,14 +332,8 @@ namespace UnityEngine
         public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask, float minDepth, float maxDepth = float.PositiveInfinity) =>
             Query(new Shape { center = point, circle = true, radius = radius }, layerMask, minDepth, maxDepth).FirstOrDefault();
 
-        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers) =>
-            Query(new Shape { center = point, circle = true, radius = radius }, layerMask).ToArray();
-
         public static int OverlapCircleNonAlloc(Vector2 point, float radius, Collider2D[] results, int layerMask = DefaultRaycastLayers) =>
             Fill(Query(new Shape { center = point, circle = true, radius = radius }, layerMask), results);
-
-        public static Collider2D OverlapBox(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers) =>
-            Query(new Shape { center = point, half = size / 2f, angle = angle }, layerMask).FirstOrDefault();
 
         public static int OverlapBoxNonAlloc(Vector2 point, Vector2 size, float angle, Collider2D[] results, int layerMask = DefaultRaycastLayers) =>
             Fill(Query(new Shape { center = point, half = size / 2f, angle = angle }, layerMask), results);
@@ -436,14 +391,8 @@ namespace UnityEngine
         public static int BoxCastNonAlloc(Vector2 origin, Vector2 size, float angle, Vector2 direction, RaycastHit2D[] results, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
             Fill(Sweep(origin, size, angle, direction, distance, layerMask), results);
 
-        public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
-            Sweep(origin, new Vector2(radius * 2, radius * 2), 0, direction, distance, layerMask).FirstOrDefault();
-
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
             Sweep(origin, new Vector2(0.01f, 0.01f), 0, direction, distance, layerMask).FirstOrDefault();
-
-        public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask = DefaultRaycastLayers) =>
-            Raycast(start, end - start, (end - start).magnitude, layerMask);
 
         // ---- simulation ----
 

@@ -9,19 +9,13 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp, Mirror }
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-    public enum RenderTextureFormat { ARGB32, Default }
-    public enum SpriteDrawMode { Simple, Sliced, Tiled }
-    public enum SpriteMaskInteraction { None, VisibleInsideMask, VisibleOutsideMask }
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     public class Texture : Object
     {
         public virtual int width { get; protected set; }
         public virtual int height { get; protected set; }
         public FilterMode filterMode { get; set; }
-        public TextureWrapMode wrapMode { get; set; }
     }
 
     public class Texture2D : Texture
@@ -65,17 +59,6 @@ namespace UnityEngine
 
         public Color32[] GetPixels32() => (Color32[])pixels.Clone();
 
-        public void SetPixels(Color[] colors)
-        {
-            for (int i = 0; i < Math.Min(colors.Length, pixels.Length); i++) pixels[i] = colors[i];
-        }
-
-        public void SetPixels(int x, int y, int w, int h, Color[] colors)
-        {
-            for (int j = 0; j < h; j++)
-                for (int i = 0; i < w; i++) SetPixel(x + i, y + j, colors[j * w + i]);
-        }
-
         public void SetPixels32(Color32[] colors) => Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length));
 
         public void Apply() { }
@@ -112,12 +95,6 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
         }
-
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
-
-        public static RenderTexture GetTemporary(int width, int height, int depth = 0) => new RenderTexture(width, height, depth);
-
-        public static void ReleaseTemporary(RenderTexture rt) { }
 
         public bool Create() => true;
 
@@ -159,18 +136,12 @@ namespace UnityEngine
 
         public Shader shader { get; set; }
         public Color color { get; set; } = Color.white;
-        public Texture mainTexture { get; set; }
 
         public void SetInt(string name, int value) => properties[name] = value;
         public void SetFloat(string name, float value) => properties[name] = value;
-        public void SetColor(string name, Color value) => properties[name] = value;
-        public void SetTexture(string name, Texture value) => properties[name] = value;
-        public void SetVector(string name, Vector4 value) => properties[name] = value;
         public void SetTextureOffset(string name, Vector2 value) => properties[name + "_Offset"] = value;
         public int GetInt(string name) => properties.TryGetValue(name, out var v) && v is int i ? i : 0;
         public float GetFloat(string name) => properties.TryGetValue(name, out var v) && v is float f ? f : 0f;
-        public Color GetColor(string name) => properties.TryGetValue(name, out var v) && v is Color c ? c : Color.white;
-        public bool HasProperty(string name) => true;
     }
 
     public class Renderer : Component
@@ -178,7 +149,6 @@ namespace UnityEngine
         [SerializeField] bool m_Enabled = true;
         public string sortingLayerName = "Default";
         public int sortingOrder;
-        public int sortingLayerID;
         [SerializeField] Material m_Material;
 
         public bool enabled
@@ -193,20 +163,6 @@ namespace UnityEngine
             set => m_Material = value;
         }
 
-        public Material sharedMaterial
-        {
-            get => material;
-            set => material = value;
-        }
-
-        public Material[] materials
-        {
-            get => new[] { material };
-            set => material = value.FirstOrDefault();
-        }
-
-        public bool isVisible => m_Enabled && gameObject.activeInHierarchy;
-
         public Bounds bounds => new Bounds(transform.position, transform.lossyScale);
     }
 
@@ -214,11 +170,7 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX;
-        public bool flipY;
         public Vector2 size = Vector2.one;
-        public SpriteDrawMode drawMode;
-        public SpriteMaskInteraction maskInteraction;
     }
 
     public class MeshRenderer : Renderer { }
@@ -231,9 +183,6 @@ namespace UnityEngine
         public Color[] colors = new Color[0];
         public Color32[] colors32 { get => colors.Select(c => (Color32)c).ToArray(); set => colors = value.Select(c => (Color)c).ToArray(); }
         public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; colors = new Color[0]; }
-        public void RecalculateBounds() { }
-        public void RecalculateNormals() { }
-        public void MarkDynamic() { }
     }
 
     public class MeshFilter : Component
@@ -251,10 +200,7 @@ namespace UnityEngine
         Vector3[] positions = new Vector3[2];
         public float startWidth = 1f;
         public float endWidth = 1f;
-        public float widthMultiplier = 1f;
         public Color startColor = Color.white;
-        public Color endColor = Color.white;
-        public bool useWorldSpace = true;
         public bool loop;
 
         public int positionCount
@@ -264,26 +210,21 @@ namespace UnityEngine
         }
 
         public void SetPosition(int index, Vector3 p) => positions[index] = p;
-        public Vector3 GetPosition(int index) => positions[index];
         public void SetPositions(Vector3[] ps)
         {
             positions = (Vector3[])ps.Clone();
         }
-        public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
     }
 
     public class TrailRenderer : Renderer
     {
         public float time = 1f;
-        public bool emitting = true;
         public float startWidth = 1f;
         public float endWidth;
         public void Clear() { }
     }
 
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum TextAlignment { Left, Center, Right }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 
     public class Font : Object { }
 
@@ -292,33 +233,21 @@ namespace UnityEngine
         public string text = "";
         public Color color = Color.white;
         public int fontSize;
-        public float characterSize = 1f;
-        public TextAnchor anchor;
-        public TextAlignment alignment;
         public Font font;
     }
 
     public class Camera : Behaviour
     {
         public float orthographicSize = 5f;
-        public bool orthographic = true;
-        public float fieldOfView = 60f;
         public Color backgroundColor = Color.black;
-        public CameraClearFlags clearFlags = CameraClearFlags.SolidColor;
-        public int cullingMask = -1;
         public float depth;
         public Rect rect = new Rect(0, 0, 1, 1);
         public RenderTexture targetTexture;
-        public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
 
         public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera") && c.enabled);
 
-        public static Camera[] allCameras => Object.FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray();
-
         public int pixelWidth => (int)(rect.width * (targetTexture != null ? targetTexture.width : Screen.width));
         public int pixelHeight => (int)(rect.height * (targetTexture != null ? targetTexture.height : Screen.height));
-        public Rect pixelRect => new Rect(rect.x * Screen.width, rect.y * Screen.height, pixelWidth, pixelHeight);
         public float aspect => pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight;
 
         Vector2 HalfExtents => new Vector2(orthographicSize * aspect, orthographicSize);
@@ -347,8 +276,6 @@ namespace UnityEngine
 
         public Vector3 ScreenToViewportPoint(Vector3 s) => new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z);
 
-        public Vector3 ViewportToScreenPoint(Vector3 v) => new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
-
         /// <summary>No renderer: rendering leaves the target as it is.</summary>
         public void Render() { }
     }
@@ -366,15 +293,12 @@ namespace UnityEngine
     {
         public static void SetRenderTarget(RenderTexture rt) => RenderTexture.active = rt;
         public static void DrawTexture(Rect screenRect, Texture texture) { }
-        public static void Blit(Texture source, RenderTexture dest) { }
     }
 
     public static class GL
     {
         public static void LoadPixelMatrix(float left, float right, float bottom, float top) { }
         public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
-        public static void PushMatrix() { }
-        public static void PopMatrix() { }
     }
 
     public class GUIStyleState
@@ -392,37 +316,11 @@ namespace UnityEngine
     public static class GUI
     {
         public static void Label(Rect position, string text, GUIStyle style) { }
-        public static void Label(Rect position, string text) { }
-    }
-
-    [Serializable]
-    public class Keyframe
-    {
-        public float time;
-        public float value;
-        public Keyframe(float time, float value) { this.time = time; this.value = value; }
     }
 
     [Serializable]
     public class AnimationCurve
     {
-        public Keyframe[] keys = new Keyframe[0];
-
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-        public static AnimationCurve Linear(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
-
-        public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) => Linear(t0, v0, t1, v1);
-
-        public float Evaluate(float t)
-        {
-            if (keys.Length == 0) return 0f;
-            if (t <= keys[0].time) return keys[0].value;
-            for (int i = 1; i < keys.Length; i++)
-                if (t <= keys[i].time)
-                    return Mathf.Lerp(keys[i - 1].value, keys[i].value, (t - keys[i - 1].time) / (keys[i].time - keys[i - 1].time));
-            return keys[keys.Length - 1].value;
-        }
     }
 
     /// <summary>PNG for RGBA8 pictures: writes filter 0; reads 8-bit RGB and RGBA with any filter.</summary>

@@ -22,8 +22,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
         public void Invoke()
         {
             foreach (var l in listeners.ToArray()) l();
@@ -36,8 +34,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
         public void Invoke(T0 arg)
         {
             foreach (var l in listeners.ToArray()) l(arg);
@@ -55,8 +51,6 @@ namespace UnityEngine
         public RenderMode renderMode;
         public Camera worldCamera;
         public int sortingOrder;
-        public float scaleFactor = 1f;
-        public bool overrideSorting;
         public string sortingLayerName = "Default";
     }
 
@@ -64,17 +58,7 @@ namespace UnityEngine
     {
         public float alpha = 1f;
         public bool interactable = true;
-        public bool blocksRaycasts = true;
         public bool ignoreParentGroups;
-    }
-
-    public static class RectTransformUtility
-    {
-        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
-        {
-            localPoint = rect.InverseTransformPoint(screenPoint);
-            return true;
-        }
     }
 }
 
@@ -84,10 +68,7 @@ namespace UnityEngine.UI
 
     public class CanvasScaler : Behaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-        public ScaleMode uiScaleMode = ScaleMode.ScaleWithScreenSize;
         public Vector2 referenceResolution = new Vector2(1920, 1080);
-        public float matchWidthOrHeight;
     }
 
     public abstract class UIBehaviour : MonoBehaviour { }
@@ -95,44 +76,29 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
         public Material material;
 
         public RectTransform rectTransform => transform as RectTransform;
 
         public Canvas canvas => GetComponentInParent<Canvas>();
-
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => color = new Color(color.r, color.g, color.b, alpha);
-
-        public void SetNativeSize() { }
-
-        public void SetAllDirty() { }
     }
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable = true;
     }
 
     public class Image : MaskableGraphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
 
         public Sprite sprite;
-        public Sprite overrideSprite;
         public Type type;
-        public FillMethod fillMethod;
         public float fillAmount = 1f;
-        public bool fillClockwise = true;
-        public int fillOrigin;
-        public bool preserveAspect;
     }
 
     public class RawImage : MaskableGraphic
     {
         public Texture texture;
-        public Rect uvRect = new Rect(0, 0, 1, 1);
     }
 
     public class Text : MaskableGraphic
@@ -140,23 +106,16 @@ namespace UnityEngine.UI
         public string text = "";
         public int fontSize = 14;
         public Font font;
-        public TextAnchor alignment;
-        public FontStyle fontStyle;
-        public bool resizeTextForBestFit;
     }
 
     public class Mask : UIBehaviour
     {
-        public bool showMaskGraphic = true;
     }
 
     public class Selectable : UIBehaviour
     {
-        public enum Transition { None, ColorTint, SpriteSwap, Animation }
-
         public bool interactable = true;
         public Graphic targetGraphic;
-        public Transition transition;
 
         public Image image
         {
@@ -243,23 +202,11 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(v);
             }
         }
-
-        public float normalizedValue => maxValue > minValue ? (m_Value - minValue) / (maxValue - minValue) : 0f;
     }
 
     public class ScrollRect : UIBehaviour
     {
         public RectTransform content;
-        public RectTransform viewport;
-        public bool horizontal = true;
-        public bool vertical = true;
-        public float verticalNormalizedPosition = 1f;
-        public float horizontalNormalizedPosition;
-        public Vector2 normalizedPosition
-        {
-            get => new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition);
-            set { horizontalNormalizedPosition = value.x; verticalNormalizedPosition = value.y; }
-        }
     }
 
     public class InputField : Selectable
@@ -271,11 +218,7 @@ namespace UnityEngine.UI
 
     public class GridLayoutGroup : LayoutGroup
     {
-        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
-        public Vector2 cellSize = new Vector2(100, 100);
         public Vector2 spacing;
-        public Constraint constraint;
-        public int constraintCount = 2;
     }
 
     public class HorizontalLayoutGroup : LayoutGroup { public float spacing; }
@@ -283,12 +226,6 @@ namespace UnityEngine.UI
     public class VerticalLayoutGroup : LayoutGroup { public float spacing; }
 
     public class ContentSizeFitter : UIBehaviour { }
-
-    public static class LayoutRebuilder
-    {
-        public static void ForceRebuildLayoutImmediate(RectTransform rect) { }
-        public static void MarkLayoutForRebuild(RectTransform rect) { }
-    }
 }
 
 namespace UnityEngine.EventSystems
@@ -312,8 +249,6 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left, Right, Middle }
-
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
         public int pointerId { get; set; }
@@ -323,23 +258,11 @@ namespace UnityEngine.EventSystems
         public GameObject pointerEnter { get; set; }
         public GameObject pointerPress { get; set; }
         public GameObject pointerDrag { get; set; }
-        public GameObject rawPointerPress { get; set; }
-        public bool dragging { get; set; }
-        public int clickCount { get; set; }
-        public InputButton button { get; set; }
     }
 
     public class EventSystem : UnityEngine.UI.UIBehaviour
     {
         public static EventSystem current { get; set; }
-
-        public GameObject currentSelectedGameObject { get; private set; }
-
-        public void SetSelectedGameObject(GameObject go) => currentSelectedGameObject = go;
-
-        public bool IsPointerOverGameObject() => Input.touchCount > 0;
-
-        public bool IsPointerOverGameObject(int pointerId) => Input.IndexOf(pointerId) >= 0;
 
         void Awake() => current = this;
     }
@@ -393,23 +316,14 @@ namespace UnityEngine.EventSystems
 
 namespace TMPro
 {
-    public enum TextAlignmentOptions { Left, Center, Right, Justified, TopLeft, Top, TopRight, BottomLeft, Bottom, BottomRight, Midline, Baseline, Capline }
-    public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4 }
-
     public class TMP_FontAsset : UnityEngine.Object { }
 
     public abstract class TMP_Text : UnityEngine.UI.MaskableGraphic
     {
         public string text = "";
         public float fontSize = 36f;
-        public TextAlignmentOptions alignment;
-        public FontStyles fontStyle;
         public TMP_FontAsset font;
-        public bool enableAutoSizing;
-        public bool richText = true;
-        public int maxVisibleCharacters = 99999;
         public void SetText(string value) => text = value;
-        public void ForceMeshUpdate() { }
     }
 
     public class TextMeshProUGUI : TMP_Text { }
