@@ -140,18 +140,62 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PushNotificationsFollowConsentAndSignInIsRefused()
+        public void PushNotificationsStartWhenTheMenuFirstOpensThenAtEachStart()
+        {
+            var run = new Run();
+            var game = new InProcess(run);
+            game.Play("wait 1", "tap GDPRCanvas/Dialog/positiveButton", "tap GDPRCanvas/Dialog/positiveButton",
+                "tap Canvas/FirstScreen/playButton", "tap Canvas/TutorialScreen/ActionButton");
+            game.Until("Game");
+            Assert.False(game.Static("DalraVo.TransportLayer.TransportLayer", "NotificationManager").IsInitialized());
+            game.Player.GetHit(1000, true);
+            game.Until("Result");
+            game.Play("tap Canvas/ResultScreen/Close");
+            game.Until("Menu");
+            Assert.Contains("NotificationManager - subscribed to push notifications", game.Output.ToString());
+            game.Play("wait 1");
+            Assert.Equal(1, run.Int("NotificationInitializedFirstTime"));
+
+            run.Play("wait 1");
+            Assert.Contains("NotificationManager - subscribed to push notifications", run.Output);
+        }
+
+        [Fact]
+        public void ASignedInPlayersScoresGoToTheLeaderboards()
         {
             var run = Returning();
-            File.WriteAllText(Path.Combine(run.Data, "PlayerPrefs.json"), File.ReadAllText(Path.Combine(run.Data, "PlayerPrefs.json"))
-                .Replace("{", "{ \"NotificationInitializedFirstTime\": 1, \"SocialPlatformLoggedIn\": 1,"));
+            File.WriteAllText(Path.Combine(run.Data, "PlayerPrefs.json"), File.ReadAllText(Path.Combine(run.Data, "PlayerPrefs.json")).Replace("{", "{ \"SocialPlatformLoggedIn\": 1,"));
             var game = new InProcess(run);
-            game.Play("wait 1");
-            Assert.True(game.Static("DalraVo.TransportLayer.TransportLayer", "NotificationManager").IsInitialized());
-            Assert.Contains("NotificationManager - subscribed to push notifications", game.Output.ToString());
-            Assert.Contains("sign-in refused", game.Output.ToString());
-            Assert.False(game.Static("DalraVo.TransportLayer.TransportLayer", "SocialPlatformManager").IsAuthenticated);
-            Assert.Equal(0, run.Int("SocialPlatformLoggedIn"));
+            game.Play("wait 1", "tap Canvas/MenuScreen/playButton");
+            game.Until("Game");
+            foreach (var bot in game.All("AICharacter").Where(b => (bool)b.IsAlive)) bot.GetHit(1000, game.Player);
+            game.Play("wait 3");
+            game.Static("DalraVo.TransportLayer.TransportLayer", "SocialPlatformManager").ShowLeaderboards();
+            Assert.Contains("LEADERBOARD_TOTAL_KILLS_ID: 9", game.Output.ToString());
+            Assert.Contains("LEADERBOARD_TOTAL_VICTORIES_ID: 1", game.Output.ToString());
+        }
+
+        [Fact]
+        public void TheMenuLeaderboardButtonSignsInAndShowsTheLeaderboards()
+        {
+            var run = Returning();
+            run.Play("wait 1", "tap Canvas/MenuScreen/leaderboardButton");
+            Assert.Contains("SocialPlatformManager - signed in : True", run.Output);
+            Assert.Contains("Leaderboards:", run.Output);
+            Assert.Equal(1, run.Int("SocialPlatformLoggedIn"));
+        }
+
+        [Fact]
+        public void TheOldNoAdsKeyIsNoPurchase()
+        {
+            var run = Returning();
+            File.WriteAllText(Path.Combine(run.Data, "PlayerPrefs.json"), File.ReadAllText(Path.Combine(run.Data, "PlayerPrefs.json")).Replace("{", "{ \"NoAds\": 1,"));
+            run.Play("wait 1");
+            Assert.False(run.Prefs.ContainsKey("NoAds"));
+            var game = new InProcess(run);
+            game.Play("wait 1", "show");
+            Assert.Contains("[button] Canvas/MenuScreen/NoAdsButton", game.Screen);
+            Assert.True(game.Static("DalraVo.TransportLayer.TransportLayer", "AdManager").IsInterstitialEnabled());
         }
     }
 }

@@ -2,8 +2,8 @@ using DalraVo.TransportLayer;
 using UnityEngine;
 
 /// <summary>
-/// Reads the no-ads purchase that earlier versions of the game kept in PlayerPrefs, so that IAPHandler can move it
-/// to the IAP catalog once and then remove it.
+/// The no-ads key that earlier versions of the game kept in PlayerPrefs: IAPHandler removes it once. A key in
+/// PlayerPrefs is no purchase: an earlier purchase comes back only through the store and the receipt server.
 /// </summary>
 public class NoAdsBackwardCompatibility
 {
@@ -16,13 +16,10 @@ public class NoAdsBackwardCompatibility
     }
 
     /// <summary>
-    /// The old purchase as a PurchaseStatus value.
+    /// The old key as a PurchaseStatus value: never a purchase, whatever it says.
     /// </summary>
     public int GetNoAdsStatus()
     {
-        if (PlayerPrefs.GetInt(OldNoAdsKey, 0) == 1)
-            return (int)PurchaseStatus.Purchased;
-
         return (int)PurchaseStatus.NotPurchased;
     }
 

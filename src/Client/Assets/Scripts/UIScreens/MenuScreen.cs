@@ -1,10 +1,9 @@
 using DalraVo.TransportLayer;
-using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
 // The main menu: play (classic, or the running event when event play is on), start stronger after a rewarded video,
-// how to play, skins, achievements and the event-play switch. Its full-screen background also covers the map while
+// how to play, skins, achievements, leaderboards and the event-play switch. Its full-screen background also covers the map while
 // GameManager.MapCreating builds one.
 public class MenuScreen : UIScreen
 {
@@ -13,12 +12,10 @@ public class MenuScreen : UIScreen
     public Button howToPlayButton;
     public Button skinsButton;
     public Button achievementsButton;
+    public Button leaderboardButton;
     public Toggle eventPlayToggle;
 
     public Image backgroundImage;
-    public float backgroundFadeDuration = 0.5f;
-
-    private Coroutine backgroundLoadingRoutine;
 
     private void Awake()
     {
@@ -27,6 +24,7 @@ public class MenuScreen : UIScreen
         howToPlayButton.onClick.AddListener(Handle_HowToPlayButton);
         skinsButton.onClick.AddListener(Handle_SkinsButton);
         achievementsButton.onClick.AddListener(Handle_AchievementsButton);
+        leaderboardButton.onClick.AddListener(SocialPlatformUtilities.ShowLeaderboard);
         eventPlayToggle.onValueChanged.AddListener(Handle_EventPlayToggle);
     }
 
@@ -49,44 +47,20 @@ public class MenuScreen : UIScreen
         // The switch only means something while an event runs.
         eventPlayToggle.gameObject.SetActive(ClownEvents.Instance.CurrentEvent.isEnable);
         eventPlayToggle.SetIsOnWithoutNotify(GameManager.Instance.isEventPlayActive);
+
+        // Push notifications start the first time the menu opens; later starts initialise them in GameManager.Start.
+        if (!DataManager.NotificationInitializedFirstTime)
+        {
+            TransportLayer.Instance.InitializeNotificationManager();
+            DataManager.NotificationInitializedFirstTime = true;
+        }
     }
 
-    // Fades the background to the colour (opaque while a map is being built, transparent when it is done).
+    // The background is opaque while a map is being built, transparent when it is done.
     public void StartBackgroundLoading(Color color)
     {
-        if (backgroundLoadingRoutine != null)
-        {
-            StopCoroutine(backgroundLoadingRoutine);
-            backgroundLoadingRoutine = null;
-        }
-
-        if (!gameObject.activeInHierarchy)
-        {
-            backgroundImage.color = color;
-            backgroundImage.gameObject.SetActive(color.a > 0f);
-            return;
-        }
-
-        backgroundLoadingRoutine = StartCoroutine(BackgroundLoadingRoutine(color));
-    }
-
-    private IEnumerator BackgroundLoadingRoutine(Color targetColor)
-    {
-        backgroundImage.gameObject.SetActive(true);
-
-        Color startColor = backgroundImage.color;
-        float elapsedTime = 0f;
-
-        while (elapsedTime < backgroundFadeDuration)
-        {
-            elapsedTime += Time.deltaTime;
-            backgroundImage.color = Color.Lerp(startColor, targetColor, elapsedTime / backgroundFadeDuration);
-            yield return null;
-        }
-
-        backgroundImage.color = targetColor;
-        backgroundImage.gameObject.SetActive(targetColor.a > 0f);
-        backgroundLoadingRoutine = null;
+        backgroundImage.color = color;
+        backgroundImage.gameObject.SetActive(color.a > 0f);
     }
 
     private void Handle_PlayButton()

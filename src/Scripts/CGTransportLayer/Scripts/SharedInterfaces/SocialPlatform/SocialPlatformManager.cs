@@ -4,16 +4,13 @@ using UnityEngine;
 namespace DalraVo.TransportLayer
 {
     /// <summary>
-    /// Sign-in to the platform's game service, leaderboard scores and the leaderboard screen.
-    /// There is no game service here: sign-in is a stand-in that always refuses, so scores are not reported
-    /// and leaderboards are not shown.
+    /// Sign-in to the platform's game service, leaderboard scores and the leaderboard screen, through Unity's Social API.
     /// </summary>
     public class SocialPlatformManager
     {
         const string LoggedInKey = "SocialPlatformLoggedIn";
 
         bool debugLogEnabled;
-        bool isAuthenticated;
 
         /// <summary>
         /// Signed in now.
@@ -22,7 +19,7 @@ namespace DalraVo.TransportLayer
         {
             get
             {
-                return isAuthenticated;
+                return Social.localUser.authenticated;
             }
         }
 
@@ -44,40 +41,41 @@ namespace DalraVo.TransportLayer
 
         public void Authenticate(Action<bool> callback)
         {
-            // Stand-in for the platform's sign-in, which is not rebuilt: it refuses.
-            isAuthenticated = false;
-            PlayerPrefs.SetInt(LoggedInKey, 0);
-            Debug.Log("SocialPlatformManager - sign-in refused: no game service");
+            Social.localUser.Authenticate(success =>
+            {
+                PlayerPrefs.SetInt(LoggedInKey, success ? 1 : 0);
+                Debug.Log("SocialPlatformManager - signed in : " + success);
 
-            if (callback != null)
-                callback(false);
+                if (callback != null)
+                    callback(success);
+            });
         }
 
         public void ReportScore(long score, string leaderboardId)
         {
-            if (!isAuthenticated)
+            if (!IsAuthenticated)
             {
                 Log(string.Format("ReportScore - not signed in, score {0} for {1} not reported", score, leaderboardId));
                 return;
             }
 
-            Debug.LogFormat("SocialPlatformManager - score {0} reported to {1}", score, leaderboardId);
+            Social.ReportScore(score, leaderboardId, success => Debug.LogFormat("SocialPlatformManager - score {0} reported to {1} : {2}", score, leaderboardId, success));
         }
 
         public void ShowLeaderboards()
         {
-            if (!isAuthenticated)
+            if (!IsAuthenticated)
             {
                 Log("ShowLeaderboards - not signed in");
                 return;
             }
 
-            Debug.Log("SocialPlatformManager - leaderboards shown");
+            Social.ShowLeaderboardUI();
         }
 
         public void OnApplicationPause(bool paused)
         {
-            if (!paused && IsLoggedin && !isAuthenticated)
+            if (!paused && IsLoggedin && !IsAuthenticated)
                 Authenticate(null);
         }
 
