@@ -254,6 +254,7 @@ namespace Play
             body.layer = GameLayers.Character.Value;
             body.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
             c.rigidbody = Body(body);
+            c.canBePetMaster = c is AICharacter || c is PlayerCharacter;
             c.collider = Circle(body, 1.2f, false);
 
             var hit = Obj("HitBox", body.transform);
@@ -332,9 +333,19 @@ namespace Play
             var yeti = Character<YetiCharacter>("Yeti");
             yeti.perception = yeti.rigidbody.gameObject.Add<YetiPerception>().Set("owner", yeti);
             yeti.TargetPoint = Draw(Obj("TargetPoint", yeti.rigidbody.transform), "TargetPoint");
+            // The yeti's snow ball: its attack clip carries it from the yeti along its aim (the body's x axis) while it plays.
+            var attack = Clip("yeti_attack", 1f);
+            attack.curves = (body, t) =>
+            {
+                var thrown = body.Find("SnowBall");
+                thrown.gameObject.SetActive(t < attack.length);
+                thrown.localPosition = new Vector3(25f * t / attack.length, 0f, 0f);
+            };
             yeti.YetiAnimator = yeti.CharacterAnimator;
-            // The yeti's snow ball, thrown when it attacks; nothing tames a yeti in this version, so it stays in hand.
+            yeti.YetiAnimator.runtimeAnimatorController = Controller("IdleState", Loop("IdleState", 1f), Loop("yeti_idle", 1f), Loop("yeti_walking", 1f),
+                attack, Clip("yeti_taming", 1f), Clip("CharacterDieAnim", 0.5f));
             var ball = Obj("SnowBall", yeti.rigidbody.transform);
+            ball.layer = ProjectileLayer;
             ball.SetActive(false);
             Circle(ball, 1f, true);
             ball.Add<SnowBall>().owner = yeti;

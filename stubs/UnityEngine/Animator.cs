@@ -1,5 +1,5 @@
-// Stand-in for Unity's Animator: plays named states of a controller whose clips (length, loop, events, next state) are
-// asset data supplied by the host; animation events are sent by name to the animator's object when their time passes.
+// Stand-in for Unity's Animator: plays named states of a controller whose clips (length, loop, events, next state, curves)
+// are asset data supplied by the host; animation events are sent by name to the animator's object when their time passes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -23,6 +23,8 @@ namespace UnityEngine
         /// <summary>The state the controller moves to when a clip that does not loop ends (a transition on exit time).</summary>
         public string next;
         public AnimationEvent[] events = new AnimationEvent[0];
+        /// <summary>The clip's curves: what they set under the animator's object at a time of the clip (its length: at rest).</summary>
+        public Action<Transform, float> curves;
 
         public AnimationClip() { }
 
@@ -71,6 +73,8 @@ namespace UnityEngine
         public void Play(string stateName, int layer, float normalizedTime)
         {
             var clip = runtimeAnimatorController?.Find(stateName);
+            var left = runtimeAnimatorController?.Find(state ?? "");
+            left?.curves?.Invoke(transform, left.length);
             state = stateName;
             stateTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime * (clip?.length ?? 0f);
         }
@@ -127,6 +131,7 @@ namespace UnityEngine
                 if (state != playing) return;
             }
             stateTime = to;
+            clip.curves?.Invoke(transform, Math.Min(stateTime, clip.length));
             if (!clip.isLooping && stateTime >= clip.length && clip.next != null)
             {
                 state = clip.next;

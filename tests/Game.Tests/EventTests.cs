@@ -117,6 +117,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AYetiHitByACharacterFollowsItAndThrowsItsSnowBallAtItsTarget()
+        {
+            var game = EventMatch("WinterEvent");
+            var player = game.Player;
+            dynamic[] yetis = game.All("YetiCharacter").Where(y => (bool)y.IsAlive).ToArray();
+            var bot = game.All("AICharacter").First(b => (bool)b.IsAlive);
+            yetis[0].position = game.Vector((float)player.position.x + 2f, (float)player.position.y);
+            yetis[0].GetHit(10, player);
+            for (int i = 0; i < 20 && (bool)bot.IsAlive; i++)
+            {
+                bot.position = game.Vector((float)player.position.x + 3f, (float)player.position.y + 1f);
+                game.Play("wait 0.1");
+            }
+            Assert.Same(player, yetis[0].PetMaster);
+            Assert.False((bool)bot.IsAlive);
+            Assert.Equal(1, (int)game.Static("ScoreManager", "TotalYetiCatch"));
+            dynamic[] achievements = ((Array)game.Static("DalraVo.Achievement.AchievementSystem", "Instance").GetAchievementDataForUI()).Cast<dynamic>().ToArray();
+            Assert.Equal("Unlocked", achievements.First(a => (string)a.Id == "Yeti1").GetAchievementStatus().ToString());
+
+            var other = game.All("AICharacter").First(b => (bool)b.IsAlive);
+            yetis[1].GetHit(10, other);
+            yetis[1].GetHit(10, player);
+            Assert.Same(other, yetis[1].PetMaster);
+            Assert.Equal(1, (int)game.Static("ScoreManager", "TotalYetiCatch"));
+        }
+
+        [Fact]
         public void OutsideEveryEventsDatesTheMapIsClassic()
         {
             var game = EventMatch("HalloweenEvent", running: false);

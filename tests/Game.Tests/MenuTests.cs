@@ -105,7 +105,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SkinsUnlockByConditionAdOrSocialPageAndTheSelectedOneIsWornNextMatch()
+        public void SkinsUnlockByConditionOrSocialPageAndTheSelectedOneIsWornNextMatch()
         {
             var game = Returning(online: true);
             StartMatch(game);
@@ -126,16 +126,25 @@ namespace Game.Tests
             game.Static("GameManager", "Instance").FinishGame();
             game.Play("wait 1");
 
-            game.Play("tap Canvas/MenuScreen/skinsButton", "tap Canvas/SkinScreen/Skins/Skin4/WatchAdButton", "show");
-            Assert.Contains("watchCountText: 0/2", game.Screen);
-            game.Play("tap Canvas/RewardedSkinPopup/watchButton", "wait 0.2", "tap Canvas/RewardedSkinPopup/watchButton", "wait 0.2");
-            Assert.True((bool)Skin(game, 4).Opened);
-            Assert.Equal("Congrats", Screen(game));
-            game.Play("tap Canvas/CongratsScreen/closeButton");
-
-            game.Play("tap Canvas/SkinScreen/Skins/Skin5/shareButton", "wait 2");
+            game.Play("tap Canvas/MenuScreen/skinsButton", "tap Canvas/SkinScreen/Skins/Skin5/shareButton", "wait 2");
             Assert.Contains("facebook", (string)game.Type("UnityEngine.Application").GetProperty("LastOpenedURL").GetValue(null));
             Assert.True((bool)Skin(game, 5).Opened);
+        }
+
+        [Fact]
+        public void AWatchAdSkinCountsEachVideoWaitsItsHoursAndUnlocksThroughSkinCollection()
+        {
+            var game = Returning(online: true);
+            game.Play("tap Canvas/MenuScreen/skinsButton", "tap Canvas/SkinScreen/Skins/Skin4/WatchAdButton", "tap Canvas/RewardedSkinPopup/watchButton", "wait 0.2", "show");
+            Assert.Contains("watchCountText: 1/2", game.Screen);
+            Assert.DoesNotContain("[button] Canvas/RewardedSkinPopup/watchButton", game.Screen);
+
+            long hourAgo = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - 3600001;
+            game.Type("UnityEngine.PlayerPrefs").GetMethod("SetString").Invoke(null, new object[] { "RewardedSkin_Alien_LastWatchTime", hourAgo.ToString() });
+            game.Play("tap Canvas/RewardedSkinPopup/closeButton", "tap Canvas/SkinScreen/Skins/Skin4/WatchAdButton", "tap Canvas/RewardedSkinPopup/watchButton", "wait 0.2");
+            Assert.True((bool)Skin(game, 4).Opened);
+            Assert.Equal("Congrats", Screen(game));
+            Assert.Same(Skin(game, 4).SkinSprites.skin, game.Static("UIScreenController", "Instance").congratsScreen.skinHead.sprite);
         }
 
         [Fact]

@@ -6,8 +6,8 @@ using UnityEngine.UI;
 namespace Stores
 {
     // The pop-up of a skin unlocked by watching rewarded videos (SkinCondition.WatchAd): shows the skin and how many of
-    // its videos have been watched; each rewarded video counts one, and at the skin's limit the skin is unlocked the way
-    // SkinItem unlocks a skin (OpenItem, then the congrats screen).
+    // its videos have been watched; each rewarded video counts one, the next one waits the skin's timeLimit in hours,
+    // and at the skin's limit SkinCollection unlocks the skin and the congrats screen shows it.
     public class RewardedSkinPopup : MonoBehaviour
     {
         public Image skinImage;
@@ -29,6 +29,12 @@ namespace Stores
         {
             get { return PlayerPrefs.GetInt(WatchCountTag, 0); }
             set { PlayerPrefs.SetInt(WatchCountTag, value); }
+        }
+
+        // UTC milliseconds of the last rewarded video
+        private string LastWatchTimeTag
+        {
+            get { return string.Format("RewardedSkin_{0}_LastWatchTime", skinItem.skinData.name); }
         }
 
         private void Awake()
@@ -65,6 +71,9 @@ namespace Stores
         private void ShowWatchCount()
         {
             watchCountText.text = string.Format("{0}/{1}", WatchCount, skinItem.Limit);
+
+            long lastWatchTime = long.Parse(PlayerPrefs.GetString(LastWatchTimeTag, "0"));
+            watchButton.interactable = (Utilities.GetUTCTimeAsMilliseconds() - lastWatchTime) / 3600000d >= skinItem.timeLimit;
         }
 
         private void Handle_WatchButton()
@@ -82,11 +91,12 @@ namespace Stores
             if (from.Equals(AdUtilities.RewardedAd.RewardedSkin.ToString()) && result == AdResult.REWARD)
             {
                 WatchCount++;
+                PlayerPrefs.SetString(LastWatchTimeTag, Utilities.GetUTCTimeAsMilliseconds().ToString());
+                SkinCollection.Instance.Check4RewardedSkin(SkinCondition.WatchAd, WatchCount);
 
-                if (WatchCount >= skinItem.Limit)
+                if (skinItem.Opened)
                 {
                     Close();
-                    skinItem.OpenItem();
                     UIScreenController.Instance.OpenCongratsScreen();
                 }
                 else

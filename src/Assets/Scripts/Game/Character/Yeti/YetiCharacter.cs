@@ -239,6 +239,19 @@ public class YetiCharacter : Character
         base.GetHit(amount, enemy);
 
         Hiding = false;
+
+        if (IsAlive && PetMaster == null && enemy != null && enemy.canBePetMaster)
+        {
+            PetMaster = enemy;
+            ChangeStage(CharacterState.Taming);
+
+            if (enemy.Index == GameManager.Instance.playerCharacter.Index)
+            {
+                ScoreManager.TotalYetiCatch += 1;
+                DalraVo.Achievement.AchievementSystem.Instance.CheckAchievement(DalraVo.Achievement.AchievementType.TotalYetiCatch, ScoreManager.TotalYetiCatch);
+            }
+        }
+
         if (Health <= 0 && isActive != IsAlive && enemy != null && enemy.Index == GameManager.Instance.playerCharacter.Index && isYeti)
         {
         }
