@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
+using System.Threading;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using UnityEngine.EventSystems;
@@ -19,6 +21,7 @@ namespace Play
     {
         const int StickFinger = 0;
         const int ButtonFinger = 1;
+        static readonly FieldInfo AreaFirstSize = typeof(GameScreen).GetField("initialAreaIndicatorSize", BindingFlags.Instance | BindingFlags.NonPublic);
 
         readonly TextWriter output;
         AnalogController stick;
@@ -52,6 +55,12 @@ namespace Play
                 case "stick":
                     var xy = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
                     Stick(new Vector2(xy[0], xy[1]));
+                    return true;
+                case "pause":
+                    // The app goes to the background for S seconds of real time (the session rule reads the clock).
+                    Engine.ApplicationPause(true);
+                    Thread.Sleep(TimeSpan.FromSeconds(float.Parse(arg, CultureInfo.InvariantCulture)));
+                    Engine.ApplicationPause(false);
                     return true;
                 case "show":
                     output.Write(Show());
@@ -171,7 +180,7 @@ namespace Play
                 string weapon = c.Mode == WeaponMode.Range && c.rangeWeapon.Weapon != null
                     ? c.rangeWeapon.Weapon.Data.type + " ammo " + c.rangeWeapon.Weapon.Data.ammo
                     : c.meleeWeapon.Data != null ? c.meleeWeapon.Data.type.ToString() : "-";
-                sb.AppendLine($"character {c.nameText.text} at ({c.position.x:F1}, {c.position.y:F1}) health {c.Health} weapon {weapon} kills {c.KillCount}{(c is PlayerCharacter ? " (player)" : "")}");
+                sb.AppendLine($"character {(c.nameText.text == "" ? c.GetType().Name : c.nameText.text)} at ({c.position.x:F1}, {c.position.y:F1}) health {c.Health} weapon {weapon} kills {c.KillCount}{(c is PlayerCharacter ? " (player)" : "")}");
             }
             return sb.ToString();
         }
@@ -192,6 +201,8 @@ namespace Play
                 sb.AppendLine($"[bar] {PathOf(go)}: {slider.value}/{slider.maxValue}");
             if (go.GetComponent<Image>() is Image bar && bar.fillAmount < 1f)
                 sb.AppendLine($"[bar] {PathOf(go)}: {bar.fillAmount:F2}");
+            if (go.GetComponent<GameScreen>() is GameScreen screen && AreaFirstSize.GetValue(screen) is Vector2 first && first.x > 0f)
+                sb.AppendLine($"[area] {PathOf(screen.areaIndicator.gameObject)}: {screen.areaIndicator.sizeDelta.x / first.x * 100f:F0}%");
             foreach (Transform child in t) ShowUi(child, sb);
         }
     }

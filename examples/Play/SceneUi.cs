@@ -48,6 +48,7 @@ namespace Play
             Ui("DamageScreen", canvas).Add<DamageScreen>().Wire();
 
             var powerUps = Ui("PowerUpAnim", canvas).Add<PowerUpAnimScript>().Data("PowerUpAnimScript");
+            powerUps._canvas = powerUps.gameObject.Add<CanvasGroup>();
             powerUps.PowerUpIcon = Ui<Image>("PowerUpIcon", powerUps.transform).rectTransform;
             powerUps.Wire();
             foreach (var icon in powerUps.powerUpIcons) icon.Icon = Art(icon.Type + "Icon");
@@ -94,18 +95,19 @@ namespace Play
             var go = Ui("TutorialScreen", canvas);
             go.SetActive(false);
             var pages = Ui("Pages", go.transform);
+            var tutorial = go.Add<TutorialScreen>();
+            tutorial.mobilePageContainer = pages.transform;
+            tutorial.Wire();
             var text = new[] { "Move with the stick on the left.", "Attack with the big button; the small one collects and switches weapons.", "Stay inside the closing border and be the last one alive." };
             for (int i = 0; i < text.Length; i++)
             {
                 var page = Ui("Page" + (i + 1), pages.transform);
                 Ui<TextMeshProUGUI>("Text", page.transform).text = text[i];
+                // Each page carries its buttons: Next on all but the last, Prev on all but the first.
+                if (i < text.Length - 1) MakeButton("NextButton", page.transform, tutorial.OpenNextPage);
+                if (i > 0) MakeButton("PrevButton", page.transform, tutorial.OpenPrevPage);
                 page.SetActive(false);
             }
-            var tutorial = go.Add<TutorialScreen>();
-            tutorial.mobilePageContainer = pages.transform;
-            tutorial.Wire();
-            MakeButton("NextButton", go.transform, tutorial.OpenNextPage);
-            MakeButton("PrevButton", go.transform, tutorial.OpenPrevPage);
             var action = MakeButton("ActionButton", go.transform, tutorial.Handle_ActionButton);
             tutorial.actionMobileButtonText.transform.SetParent(action.transform, false);
             return tutorial;
@@ -222,8 +224,16 @@ namespace Play
 
         static SkinScreen SkinScreen(Transform canvas, Popups popups)
         {
-            // Active at load: SkinCollection finds its items among the active children when it starts.
+            // Active at load: SkinCollection finds its items among the active children when it starts (the first frame);
+            // then it goes off until the menu opens it.
             var go = Ui("SkinScreen", canvas);
+            Action off = null;
+            off = () =>
+            {
+                Engine.BeforeUpdate -= off;
+                go.SetActive(false);
+            };
+            Engine.BeforeUpdate += off;
             var screen = go.Add<SkinScreen>();
             screen.container = Ui("Skins", go.transform, typeof(GridLayoutGroup)).transform as RectTransform;
             screen.Wire();
