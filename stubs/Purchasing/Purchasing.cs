@@ -24,26 +24,12 @@ namespace UnityEngine.Purchasing
 
     public class Product
     {
-        internal Product(ProductDefinition definition, bool availableToPurchase)
-        {
-            this.definition = definition;
-            this.availableToPurchase = availableToPurchase;
-        }
+        internal Product(ProductDefinition definition) { this.definition = definition; }
 
         public ProductDefinition definition { get; }
-        public bool availableToPurchase { get; }
 
         /// <summary>The store's receipt of the purchase (Unity IAP's unified JSON form); null until bought.</summary>
         public string receipt { get; internal set; }
-    }
-
-    public class ProductCollection
-    {
-        readonly List<Product> products;
-
-        internal ProductCollection(List<Product> products) { this.products = products; }
-
-        public Product WithID(string id) => products.Find(p => p.definition.id == id);
     }
 
     public interface IPurchasingModule { }
@@ -85,7 +71,6 @@ namespace UnityEngine.Purchasing
 
     public interface IStoreController
     {
-        ProductCollection products { get; }
         void InitiatePurchase(string productId);
         void ConfirmPendingPurchase(Product product);
     }
@@ -140,19 +125,16 @@ namespace UnityEngine.Purchasing
         internal StandInStore(IStoreListener listener, List<ProductDefinition> definitions)
         {
             this.listener = listener;
-            foreach (var d in definitions) all.Add(new Product(d, true));
-            products = new ProductCollection(all);
+            foreach (var d in definitions) all.Add(new Product(d));
         }
-
-        public ProductCollection products { get; }
 
         public void InitiatePurchase(string productId)
         {
-            var product = products.WithID(productId);
+            var product = all.Find(p => p.definition.id == productId);
             if (product == null)
             {
                 Debug.Log("StandInStore - unknown product: " + productId);
-                listener.OnPurchaseFailed(new Product(new ProductDefinition(productId), false), PurchaseFailureReason.ProductUnavailable);
+                listener.OnPurchaseFailed(new Product(new ProductDefinition(productId)), PurchaseFailureReason.ProductUnavailable);
                 return;
             }
             if (!NextPurchasePaid)

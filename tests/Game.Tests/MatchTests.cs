@@ -251,7 +251,6 @@ namespace Game.Tests
             Assert.True((bool)game.Static("GameManager", "Instance").Confetti.activeSelf);
             Assert.Contains("[button] Canvas/ResultScreen/Close", game.Screen);
             Assert.Contains("VictoryLastKill: 9", game.Screen);
-            var prefs = new Run();
             Assert.Equal(1, (int)game.Static("ScoreManager", "LastRank"));
             Assert.Equal(1, (int)game.Static("ScoreManager", "TotalVictories"));
             Assert.Equal(9, (int)game.Static("ScoreManager", "TotalKillCount"));

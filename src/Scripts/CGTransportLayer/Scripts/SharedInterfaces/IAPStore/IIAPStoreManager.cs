@@ -10,12 +10,8 @@ namespace DalraVo.TransportLayer
         event Action<string> PurchaseCompleted;
         event Action<string> PurchaseFailed;
         event Action<string> PurchasePending;
-        event Action<bool> TransactionsRestored;
 
         void Initialize(MonoBehaviour container, IAPServerValidatorSettings validatorSettings, IAPStoreCatalog storeCatalog);
-        bool IsInitialized();
-        bool IsProductInList(string productId);
-        bool IsProductAvailabletoPurchase(string productId);
         void InitiatePurchase(string productId);
         void RestorePurchase();
     }

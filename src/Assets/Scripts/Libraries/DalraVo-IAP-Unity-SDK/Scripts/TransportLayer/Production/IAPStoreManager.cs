@@ -36,13 +36,6 @@ namespace DalraVo.TransportLayer.Production
                 PurchasePending(productId);
         }
 
-        public event Action<bool> TransactionsRestored;
-        private void SendTransactionsRestored(bool restored)
-        {
-            if (TransactionsRestored != null)
-                TransactionsRestored(restored);
-        }
-
         #endregion
 
 
@@ -97,15 +90,6 @@ namespace DalraVo.TransportLayer.Production
         public bool IsProductInList(string productId)
         {
             return storeCatalog != null && storeCatalog.GetProductInfo(productId) != null;
-        }
-
-        public bool IsProductAvailabletoPurchase(string productId)
-        {
-            if (!IsInitialized())
-                return false;
-
-            Product product = storeController.products.WithID(productId);
-            return product != null && product.availableToPurchase;
         }
 
         public void InitiatePurchase(string productId)
@@ -210,7 +194,6 @@ namespace DalraVo.TransportLayer.Production
         private void HandleRestoreTransactionsCallback(bool success)
         {
             Debug.Log("Transactions restored: " + success);
-            SendTransactionsRestored(success);
         }
 
         private static UnityEngine.Purchasing.ProductType ToStoreProductType(ProductType type)
