@@ -8,13 +8,13 @@ namespace Game.Tests
     /// <summary>Jobs 17 to 23: the service layer as TransportLayer runs it, against the stand-in server.</summary>
     public class ServiceTests
     {
-        /// <summary>A returning player: a saved play time, terms and consent already answered.</summary>
-        static Run Returning()
+        /// <summary>A returning player: a saved play time, terms and consent already answered; extra saved values as JSON members.</summary>
+        static Run Returning(string prefs = "")
         {
             var run = new Run();
             Directory.CreateDirectory(run.Data);
             File.WriteAllText(Path.Combine(run.Data, "PlayerPrefs.json"),
-                "{ \"TotalPlayTime\": 30.0, \"GDPR_TERMS_ACCEPTED\": 1, \"GDPR_PRIVACY_CONSENT\": 1, \"GDPR_COMPLAINT\": 1, \"GDPR_PRIVACY_CONSENT_SENT\": 1 }");
+                "{ \"TotalPlayTime\": 30.0, \"GDPR_TERMS_ACCEPTED\": 1, \"GDPR_PRIVACY_CONSENT\": 1, \"GDPR_COMPLAINT\": 1, \"GDPR_PRIVACY_CONSENT_SENT\": 1" + prefs + " }");
             return run;
         }
 
@@ -163,8 +163,7 @@ namespace Game.Tests
         [Fact]
         public void ASignedInPlayersScoresGoToTheLeaderboards()
         {
-            var run = Returning();
-            File.WriteAllText(Path.Combine(run.Data, "PlayerPrefs.json"), File.ReadAllText(Path.Combine(run.Data, "PlayerPrefs.json")).Replace("{", "{ \"SocialPlatformLoggedIn\": 1,"));
+            var run = Returning(", \"SocialPlatformLoggedIn\": 1");
             var game = new InProcess(run);
             game.Play("wait 1", "tap Canvas/MenuScreen/playButton");
             game.Until("Game");
@@ -188,8 +187,7 @@ namespace Game.Tests
         [Fact]
         public void TheOldNoAdsKeyIsNoPurchase()
         {
-            var run = Returning();
-            File.WriteAllText(Path.Combine(run.Data, "PlayerPrefs.json"), File.ReadAllText(Path.Combine(run.Data, "PlayerPrefs.json")).Replace("{", "{ \"NoAds\": 1,"));
+            var run = Returning(", \"NoAds\": 1");
             run.Play("wait 1");
             Assert.False(run.Prefs.ContainsKey("NoAds"));
             var game = new InProcess(run);
