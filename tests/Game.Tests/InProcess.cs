@@ -32,14 +32,14 @@ namespace Game.Tests
         /// <summary>
         /// Starts the game. <paramref name="currentEvent"/>, when given, is the only event, running from yesterday to
         /// tomorrow, or a month ago when not <paramref name="running"/> (the game's events follow the clock; the data
-        /// is a copy of src/Resources with that event).
+        /// is a copy of src/Resources with that event). <paramref name="culture"/> is the device's language.
         /// </summary>
-        public InProcess(Run run, bool online = true, string currentEvent = null, bool running = true)
+        public InProcess(Run run, bool online = true, string currentEvent = null, bool running = true, string culture = "")
         {
             Directory.CreateDirectory(run.Data);
             Environment.SetEnvironmentVariable("UNITY_DATA_PATH", run.Data);
             Environment.SetEnvironmentVariable("UNITY_SERVER_URL", online ? Run.Server.Url.TrimEnd('/') : "http://127.0.0.1:9");
-            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo(culture);
             Console.SetOut(Output);
             Type("UnityEngine.Random").GetMethod("InitState").Invoke(null, new object[] { 7 });
             if (currentEvent != null) Type("UnityEngine.Resources").GetProperty("Root").SetValue(null, Resources(run, currentEvent, running ? 0 : -30));

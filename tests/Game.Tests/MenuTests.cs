@@ -11,13 +11,13 @@ namespace Game.Tests
         const string Attack = "Canvas/GameScreen/ControllerContainer/PrimaryButton";
 
         /// <summary>A returning player who answered the GDPR dialogs; extra saved values as JSON members.</summary>
-        static InProcess Returning(string prefs = "", bool online = false)
+        static InProcess Returning(string prefs = "", bool online = false, string culture = "")
         {
             var run = new Run();
             Directory.CreateDirectory(run.Data);
             File.WriteAllText(Path.Combine(run.Data, "PlayerPrefs.json"),
                 "{ \"TotalPlayTime\": 30.0, \"isEventPlayActive\": 0, \"GDPR_TERMS_ACCEPTED\": 1, \"GDPR_PRIVACY_CONSENT\": 1, \"GDPR_COMPLAINT\": 1, \"GDPR_PRIVACY_CONSENT_SENT\": 1" + prefs + " }");
-            var game = new InProcess(run, online);
+            var game = new InProcess(run, online, culture: culture);
             game.Play("wait 1");
             return game;
         }
@@ -129,6 +129,14 @@ namespace Game.Tests
             game.Play("tap Canvas/MenuScreen/skinsButton", "tap Canvas/SkinScreen/Skins/Skin5/shareButton", "wait 2");
             Assert.Contains("facebook", (string)game.Type("UnityEngine.Application").GetProperty("LastOpenedURL").GetValue(null));
             Assert.True((bool)Skin(game, 5).Opened);
+        }
+
+        [Fact]
+        public void DailyPlaysCountDaysWhateverTheDeviceLanguage()
+        {
+            string today = DateTime.UtcNow.ToString(new System.Globalization.CultureInfo("en-US"));
+            var game = Returning($", \"LastDailyPlayDate\": \"{today}\"", culture: "de-DE");
+            Assert.Equal(1, (int)game.Static("SkinStoreManager", "ConsecutiveDailyPlay"));
         }
 
         [Fact]

@@ -34,8 +34,8 @@ public class AchievementPanel : MonoBehaviour {
             }
             else
             {
-                // Active Other Items is False
-                break;
+                // A collected item is hidden: the others go on
+                continue;
             }
         }
     }
@@ -48,6 +48,7 @@ public class AchievementPanel : MonoBehaviour {
         {
             if (achievementDatas.Length > i)
             {
+                achievementItems[i].gameObject.SetActive(true);
                 achievementItems[i].Show(achievementDatas[i]);
             }
             else

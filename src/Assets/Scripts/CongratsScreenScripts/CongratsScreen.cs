@@ -72,13 +72,13 @@ public class CongratsScreen : UIScreen
                         Utils.StorePageURL,
                         CaptureScreenshot.instance.SkinShotTexture,
                         InstagramShareType.CHOOSER);
-                    instagramButton.enabled = true;
 
                     AnalyticUtility.SendEvent(string.Format("UI_Button_UnlockedSkinPopup_Instagram_{0}", nameOfSkin));
                     AnalyticUtility.LogUI_ButtonEvent("UnlockedSkinPopup", "Instagram", nameOfSkin);
 
                     AppTrackingAnalyticUtility.ShareSkinEvent();
                 }
+                instagramButton.enabled = true;
             });
         }
         else

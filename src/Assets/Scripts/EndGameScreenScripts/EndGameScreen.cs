@@ -65,6 +65,7 @@ public class EndGameScreen : UIScreen
 
             VictoryBoard.SetActive(false);
             VictoryIcon.SetActive(false);
+            VictoryStarCount.SetActive(false);
 
             DefeatRank.text = string.Format("#{0}", ScoreManager.LastRank);
             DefeatLastKill.text = ScoreManager.LastKill.ToString();

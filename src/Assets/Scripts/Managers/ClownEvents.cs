@@ -119,9 +119,9 @@ public class ClownEvents : MonoBehaviour
 	private bool EventDateChecker( SpecialEvent _event )
 	{
 		if ( 
-			DateTime.Compare( Convert.ToDateTime( _event.EndDate ), DateTime.Now ) >= 0 &&
-			DateTime.Compare( Convert.ToDateTime( _event.StartDate ), DateTime.Now ) < 0 && _event.isEnable )	{
-				EventDateCounter = new DateTime((Convert.ToDateTime(_event.EndDate) - DateTime.Now).Ticks);
+			DateTime.Compare( Convert.ToDateTime( _event.EndDate, System.Globalization.CultureInfo.InvariantCulture ), DateTime.Now ) >= 0 &&
+			DateTime.Compare( Convert.ToDateTime( _event.StartDate, System.Globalization.CultureInfo.InvariantCulture ), DateTime.Now ) < 0 && _event.isEnable )	{
+				EventDateCounter = new DateTime((Convert.ToDateTime(_event.EndDate, System.Globalization.CultureInfo.InvariantCulture) - DateTime.Now).Ticks);
 
 				return true;
 		}

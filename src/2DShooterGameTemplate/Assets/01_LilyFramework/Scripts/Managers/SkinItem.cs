@@ -257,7 +257,7 @@ public class SkinItem : MonoBehaviour
             Vector3 vec = new Vector3();
             Vector2 v2Calc = new Vector2(0, 0);
 
-            float xCalc = Parent.GetComponent<GridLayoutGroup>().spacing.x + (transform.GetComponent<RectTransform>().sizeDelta.x + Parent.GetComponent<GridLayoutGroup>().spacing.x) * skinIndex - 3;
+            float xCalc = Parent.GetComponent<GridLayoutGroup>().spacing.x + (transform.GetComponent<RectTransform>().sizeDelta.x + Parent.GetComponent<GridLayoutGroup>().spacing.x) * (skinIndex - 3);
             v2Calc = -xCalc * v2PosX;
             vec.x = v2Calc.x;
             vec.y = v2Calc.y;
@@ -311,13 +311,12 @@ public class SkinItem : MonoBehaviour
         else
         {
             DeselectItem();
-            skinIndex = 0;
         }
+        skinData.SkinSprites = skinData.multipleSkinSprites[multipleIndex];
         itemImage.sprite = skinData.SkinSprites.skin;
         hand1Image.sprite = skinData.SkinSprites.hands;
         hand2Image.sprite = skinData.SkinSprites.hands;
         ColorPicker.color = skinData.SkinSprites.SkinHue;
-        skinData.SkinSprites = skinData.multipleSkinSprites[multipleIndex];
 
         itemName.text = skinData.name;
 
@@ -777,7 +776,7 @@ public class SkinItem : MonoBehaviour
     {
         SelectItem();
         conditionArea.SetActive(false);
-        Lock.SetActive(true);
+        Lock.SetActive(false);
         lockImage.SetActive(false);
     }
 

@@ -51,12 +51,12 @@ public class SkinSettings : ScriptableObject
     {
         set
         {
-            PlayerPrefs.SetString("SelectedMultipleIndex", value);
+            PlayerPrefs.SetString("SelectedMultipleIndex_" + name, value);
         }
 
         get
         {
-            return PlayerPrefs.GetString("SelectedMultipleIndex", string.Format("{0}_{1}", multipleSkinSprites[0].skinName, multipleSkinSprites[0].index));
+            return PlayerPrefs.GetString("SelectedMultipleIndex_" + name, string.Format("{0}_{1}", multipleSkinSprites[0].skinName, multipleSkinSprites[0].index));
         }
     }
 

@@ -172,13 +172,13 @@ public class SkinCollection : MonoBehaviour
     {
         if (SkinStoreManager.LastDailyPlayDate == "None")
         {
-            SkinStoreManager.LastDailyPlayDate = DateTime.UtcNow.ToString();
+            SkinStoreManager.LastDailyPlayDate = DateTime.UtcNow.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
 
-        if (DateTime.UtcNow.Date > Convert.ToDateTime(SkinStoreManager.LastDailyPlayDate).Date)
+        if (DateTime.UtcNow.Date > Convert.ToDateTime(SkinStoreManager.LastDailyPlayDate, System.Globalization.CultureInfo.InvariantCulture).Date)
         {
             SkinStoreManager.ConsecutiveDailyPlay++;
-            SkinStoreManager.LastDailyPlayDate = DateTime.UtcNow.ToString();
+            SkinStoreManager.LastDailyPlayDate = DateTime.UtcNow.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 }
