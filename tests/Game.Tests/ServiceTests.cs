@@ -119,6 +119,13 @@ namespace Game.Tests
             cross.ShowStorePage((int)game.Static("DalraVo.TransportLayer.SessionCounter", "SessionCount"));
             game.Play("wait 1");
             Assert.Equal(clicks + 1, Run.Server.Requests.Count(r => r == "POST /api/v1/action"));
+
+            // without the server the request fails, and its listeners hear it
+            var offline = new InProcess(Returning(), online: false);
+            int failed = 0;
+            offline.Static("DalraVo.TransportLayer.TransportLayer", "CrossPromotionManager").OnCrossPromotionFailed += (Action)(() => failed++);
+            offline.Play("wait 1");
+            Assert.Equal(1, failed);
         }
 
         [Fact]

@@ -67,7 +67,7 @@ namespace DalraVo.TransportLayer.Production
             commonMeta = new CrossPromotionActionMeta(SystemInfo.deviceUniqueIdentifier,runtimePlatform,string.Empty,Application.identifier,0,SDK_VERSION,SystemInfo.operatingSystem,SystemInfo.deviceModel,string.Empty,Application.version,config.BUILD,Application.unityVersion,GetUTCTimeAsMilliseconds());
             clickAction = new CrossPromotionClickAction("CLICK",commonMeta,new CrossPromotionActionData(string.Empty,new CrossPromotionActionStrategy(string.Empty,string.Empty),new CrossPromotionActionCampaign(string.Empty,string.Empty)));
             requestAction = new CrossPromotionRequestAction("REQUEST",commonMeta,new CrossPromotionActionPlacement("CENTER_LEFT"));
-            Application.RequestAdvertisingIdentifierAsync(HandleAdvertisingIdentifierCallback);  
+            if(!Application.RequestAdvertisingIdentifierAsync(HandleAdvertisingIdentifierCallback)){ HandleAdvertisingIdentifierCallback(null,false,null); }
         }
 
         private void HandleAdvertisingIdentifierCallback (string advertisingID, bool trackingEnabled, string errorMsg)  
@@ -156,6 +156,8 @@ namespace DalraVo.TransportLayer.Production
                     SetResponse(request.responseCode.ToString(),!string.IsNullOrEmpty(request.downloadHandler.text) ? request.downloadHandler.text : request.error);
                 }
             }
+            request.Dispose();
+            if(result == null){ CrossPromotionResult(); }
         }
 
         IEnumerator DownloadImageOrLoadFromCache(string url, string campaingId, string campaignVersion , Action<Texture2D> callback)
@@ -178,6 +180,7 @@ namespace DalraVo.TransportLayer.Production
             if(www != null){
                 yield return www.SendWebRequest();
                 if (string.IsNullOrEmpty(www.error)){
+                    UnityEngine.Object.Destroy(textureDownloaded);
                     textureDownloaded = DownloadHandlerTexture.GetContent(www);
                     if(textureDownloaded != null){
                         PlayerPrefs.SetString(savedItemName,Convert.ToBase64String(textureDownloaded.EncodeToPNG()));
@@ -191,6 +194,7 @@ namespace DalraVo.TransportLayer.Production
                     Debug.LogFormat("cross - request texture error - {0}", www.error);
                     callback(null);
                 }
+                www.Dispose();
             } else {
                 callback(null);
             }
@@ -238,6 +242,7 @@ namespace DalraVo.TransportLayer.Production
                 } else {
                     SetResponse(request.responseCode.ToString(),!string.IsNullOrEmpty(request.downloadHandler.text) ? request.downloadHandler.text : request.error);
                 }
+                request.Dispose();
 
                 Log (string.Format("Ad Url -> <color=cyan>cross-app-url : {0}</color>", url));
                 if(url != null){ TransportLayer.NativeStore.OpenStore(url); }

@@ -206,6 +206,7 @@ namespace DalraVo.TransportLayer.Production
         {
             if (isEnabled && bannerAdUnitRequestMapping.ContainsKey(adUnitId))
             {
+                bannerAdUnitRequestMapping[adUnitId].requestStatus = AdRequestStatus.REQUESTING;
                 MoPubAndroid.CreateBanner(adUnitId, (MoPubBase.AdPosition) position);
             }            
         }
@@ -460,6 +461,7 @@ namespace DalraVo.TransportLayer.Production
 
                         try
                         {
+                            interstitialAdUnitRequestMapping[adUnitId].requestStatus = AdRequestStatus.REQUESTING;
                             MoPubAndroid.RequestInterstitialAd(adUnitId);
                             Log("Interstitial ad requested");
                         }
@@ -653,6 +655,7 @@ namespace DalraVo.TransportLayer.Production
 
                         try
                         {
+                            rewardedAdUnitRequestMapping[adUnitId].requestStatus = AdRequestStatus.REQUESTING;
                             MoPubAndroid.RequestRewardedVideo(adUnitId);
                             Log("Rewarded ad requested");
                         }
