@@ -93,9 +93,8 @@ public class AICharacter : Character {
 
                         data.ammo = rangeWeapon.Weapon.Data.ammo;
                         rangeWeapon.SetWeapon(idleWeapon.Data);
+                        idleWeapon.SetData(data);
                     }
-                    
-                    MapGenerator.Instance.ReturnRangeWeapon(idleWeapon);
                 }
 
                 EquipRangeWeapon();

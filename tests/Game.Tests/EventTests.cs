@@ -63,9 +63,12 @@ namespace Game.Tests
 
             Strike(game, bunny, 5);
             Assert.False((bool)bunny.IsAlive);
-            var golden = Tagged(game, "GoldenEgg").Single();
-            Assert.True(Distance(golden.transform.position, game.Player.position) < 4f);
-            Collect(game, golden);
+            var golden = Tagged(game, "GoldenEgg").SingleOrDefault();
+            if (golden != null) // else it fell under the player, who took it
+            {
+                Assert.True(Distance(golden.transform.position, game.Player.position) < 4f);
+                Collect(game, golden);
+            }
             Collect(game, Tagged(game, "Egg").First());
             game.Play("show");
             Assert.Contains("goldenEggCount: 1", game.Screen);

@@ -207,6 +207,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AMinigunerWithNoMiniGunAroundFiresTheGunItHolds()
+        {
+            var game = Match();
+            var player = game.Player;
+            var bot = NearestBot(game);
+            var far = Activator.CreateInstance(game.Type("UnityEngine.Vector3"), -900f, -900f, 0f);
+            foreach (var other in game.All("AICharacter").Where(b => b != bot)) other.position = game.Vector(-500f, -500f);
+            foreach (var miniGun in game.All("IdleRangeWeapon").Where(w => w.Data.name == "MiniGun")) miniGun.transform.position = (dynamic)far;
+            foreach (var box in Tagged(game, "AmmoBox")) box.transform.position = (dynamic)far;
+            ((Type)bot.GetType()).GetProperty("AIType").SetValue(bot, Enum.Parse(game.Type("AIType"), "Miniguner"));
+            var gun = GroundWeapon(game, "ShotGun");
+            bot.rangeWeapon.SetWeapon(gun.Data);
+            gun.Data.ammo = 2;
+            Beside(game, bot, 6f, 0f);
+            gun.transform.position = (dynamic)Activator.CreateInstance(game.Type("UnityEngine.Vector3"), (float)bot.position.x, (float)bot.position.y + 4f, 0f);
+            game.Play("wait 2");
+            Assert.True((int)gun.Data.ammo < 2);
+        }
+
+        [Fact]
         public void BorderShrinksAndHurtsOutside()
         {
             var game = Match();
@@ -274,6 +294,12 @@ namespace Game.Tests
             for (int i = 0; i < 30 && (int)player.Health == 100; i++) game.Play("wait 0.1");
             Assert.True((int)player.Health < 100);
             Assert.True((float)damage.color.a > 0.3f);
+            Beside(game, bot, 1.5f, 0f);
+            game.Play("wait 0.05");
+            Assert.Same((object)bot, (object)player.GetTarget());
+            bot.Hiding = true;
+            game.Play("wait 0.05");
+            Assert.Null(player.GetTarget());
             foreach (var other in game.All("AICharacter")) other.position = game.Vector(-2000f, -2000f);
             game.Play("wait 3");
             Assert.True((float)damage.color.a < 0.3f);

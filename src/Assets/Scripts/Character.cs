@@ -624,7 +624,7 @@ public class Character : MonoBehaviour
     // take a damage
     public virtual void GetHit(int amount, Character enemy)   // 맞는 사람입장의 함수
     {
-        if (enemy != null && IsAlive)
+        if (enemy != null && IsAlive && !isDieProcessBegun)
         {
             hitTime = Time.time;
             isHitted = true;
@@ -694,7 +694,7 @@ public class Character : MonoBehaviour
                 {
                     if (isZombie)
                         NotificationSystem.Instance.PushNotification(NotificationType.Kill, "!!!Zombie!!!");
-                    else if (isChicken == false && isZombie == false && isBunny == false && isCandyBag == false)
+                    else if (isChicken == false && isZombie == false && isBunny == false && isCandyBag == false && isYeti == false)
                         NotificationSystem.Instance.PushNotification(NotificationType.Kill, nameText.text);
                 }
                 else if (this == GameManager.Instance.playerCharacter)
@@ -1109,6 +1109,7 @@ public class Character : MonoBehaviour
         if (enemyCount > 1)
         {
             float closestDist = 999;
+            _target = null;
 
             for (int i = 0; i < enemyCount; i++)
             {

@@ -219,8 +219,9 @@ public class Perception : MonoBehaviour
             direction += Steering.Seek(owner.MoveDirection, GetClosestObjectInList(healthBoxes).transform.position, owner.position, owner.Speed) * 2f;
             waitingForItemPickup = true;
         }
-        else if (owner.rangeWeapon.Weapon == null && rangeWeapons.Count > 0 || 
-               (owner.rangeWeapon.Weapon != null && owner.rangeWeapon.Weapon.Data.ammo < 3 && rangeWeapons.Count > 0))
+        else if ((owner.rangeWeapon.Weapon == null && rangeWeapons.Count > 0 || 
+               (owner.rangeWeapon.Weapon != null && owner.rangeWeapon.Weapon.Data.ammo < 3 && rangeWeapons.Count > 0)) &&
+               (owner.AIType != AIType.Miniguner || GetClosestRangeWeapon(RangeWeaponType.MiniGun) != null))
         {
             if (owner.AIType == AIType.Miniguner)
             {

@@ -107,6 +107,7 @@ public class CharacterDetector : MonoBehaviour
         if (enemyCount > 1)
         {
             float dist = 999f;
+            _target = null;
 
             for(int i = 0; i < enemyCount; i++)
             {

@@ -334,7 +334,7 @@ public class ZombiePerception : MonoBehaviour
         if (Mathf.Sign(missRangeEnd.x) == Mathf.Sign(missRange.x) &&
             Mathf.Sign(missRangeEnd.y) == Mathf.Sign(missRange.y))
         {
-            if (Random.Range(0, 2) > 1)
+            if (Random.Range(0, 2) > 0)
             {
                 missRangeEnd.x = missRangeEnd.x * -1f;
             }

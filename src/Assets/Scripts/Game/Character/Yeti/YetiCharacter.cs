@@ -113,7 +113,7 @@ public class YetiCharacter : Character
 
                     if (petDist < 3)
                     {
-                        speedMultiplier = 1 - (1 / petDist * 2);
+                        speedMultiplier = 1 - (1 / (petDist * 2));
                     }
                     else
                         speedMultiplier = 1;
