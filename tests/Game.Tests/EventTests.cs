@@ -106,6 +106,13 @@ namespace Game.Tests
             int collected = game.Static("ScoreManager", "TotalCollectedHalloweenCandyCount");
             Assert.True(collected >= candies.Length);
             Assert.Contains($"halloweenCandy: {collected}", game.Screen);
+
+            // the collected candies are spilled again with the rest of the pool and fly off the bag as well
+            game.Player.position = game.Vector(-30f, -30f);
+            var at = bag.position = game.Vector(30f, 30f);
+            for (int i = 0; i < 80; i++) bag.GetHit(10, game.Player);
+            game.Play("wait 1");
+            Assert.DoesNotContain(Tagged(game, "HalloweenCandy"), c => Distance(c.transform.position, at) < 1f);
         }
 
         [Fact]

@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.Linq;
+using System.Reflection;
 using Xunit;
 
 namespace Game.Tests
@@ -85,6 +87,10 @@ namespace Game.Tests
             Assert.False(player.BoostEnabled);
             Assert.True((float)player.BoostDuration >= (float)game.Static("Values", "Instance").SpeedBoostDuration);
             Assert.DoesNotContain("BoostButton/barImage", game.Screen);
+
+            // a push back shakes the camera for a moment, the second time as the first
+            for (int i = 0; i < 2; i++) { player.StartCoroutine(player.PushBack()); game.Play("wait 0.3"); }
+            Assert.False((bool)game.Static("CameraShake", "Instance").isShaking);
         }
 
         [Fact]
@@ -118,6 +124,16 @@ namespace Game.Tests
                 player.rangeWeapon.DropWeapon();
                 player.EquipMeleeWeapon();
             }
+
+            // a bullet into two characters on one spot goes back to the pool once
+            Onto(game, GroundWeapon(game, "MiniGun"));
+            foreach (var b in game.All("AICharacter").Where(b => (bool)b.IsAlive).Take(2)) Beside(game, b, 4f, 0f);
+            game.Play("wait 0.3");
+            player.rangeWeapon.Weapon.Data.ammo = 1;
+            game.Play($"hold {Hud}PrimaryButton", "wait 0.5", $"release {Hud}PrimaryButton");
+            var pool = game.Static("BulletPool", "Instance");
+            var queued = ((IEnumerable)pool.GetType().BaseType.GetField("items", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pool)).Cast<object>().ToArray();
+            Assert.Equal(queued.Length, queued.Distinct().Count());
         }
 
         [Fact]

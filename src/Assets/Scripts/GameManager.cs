@@ -116,7 +116,10 @@ public class GameManager : MonoBehaviour
         if (instance == null)
             instance = this;
         else
+        {
             Destroy(gameObject);
+            return;
+        }
 
         AdUtilities.RewardedAdUnitId = TransportLayer.MoPubAdManagerConfig.RewardedAdUnits[0].id;
         AdUtilities.InterstitalAdUnitId = TransportLayer.MoPubAdManagerConfig.InterstitialAdUnits[0].id;

@@ -40,6 +40,7 @@ public class PatrollingCamera : MonoBehaviour {
             }
             if (GameManager.Instance.CurrentLivingAreaSize <= 10f  && transform.position == finalPos || interrupt)
             {
+                interrupt = false;
                 isPatrolling = false;
             }
         }

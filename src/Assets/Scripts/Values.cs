@@ -38,8 +38,7 @@ public class Values : MonoBehaviour
     public int MiniGunCount = 6;
     public int ShotGunCount = 6;
     public int TripleCount = 6;
-    // Stays 0: nothing reports ground melee weapons to a character and MapGenerator.ResetRangeWeaponsData expects
-    // range weapons only in its list.
+    // Stays 0: nothing reports ground melee weapons to a character.
     public int MeleeWeaponCount = 0;
     public int HealthBoxCount = 10;
     public int AmmoBoxCount = 10;

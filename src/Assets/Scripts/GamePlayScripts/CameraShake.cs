@@ -41,7 +41,7 @@ public class CameraShake : MonoBehaviour
             else
             {
                 isShaking = false;
-                shake = 1f;
+                shake = 0.1f;
                 return true;
             }
         });

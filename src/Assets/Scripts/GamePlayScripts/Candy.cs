@@ -16,6 +16,11 @@ public class Candy : MonoBehaviour
             transform.localPosition += _direction * speed * Time.deltaTime;
     }
 
+    private void OnDisable()
+    {
+        isMovementActive = false;
+    }
+
     public void CandyMovementBegin(Vector2 beginPos, Vector2 direction)
     {
         if(!isMovementActive)

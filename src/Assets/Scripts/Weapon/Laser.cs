@@ -12,15 +12,14 @@ public class Laser : RangeWeapon
         {
             Vector3 angle = weaponHolder.transform.rotation.eulerAngles;
 
-            data.coolDownFinish = Time.time + data.coolDown; 
-            data.ammo--; 
-
             Vector3 position = weaponHolder.position + weaponHolder.Direction * 2;
 
             beam = LaserBeamPool.Instance.GetItem();
 
             if (beam != null)
             {
+                data.coolDownFinish = Time.time + data.coolDown; 
+                data.ammo--; 
                 beam.Fire(weaponHolder.owner, position, Quaternion.Euler(angle),
                     Utilities.DegtoVector2(angle.z) * speed, data.damage, data.range,data.minDamagePergentage);
             }

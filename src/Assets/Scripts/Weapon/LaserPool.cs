@@ -39,6 +39,8 @@ public class LaserPool : Pool<Laser>
             temp.gameObject.SetActive(true);
             return temp;
         }
-        return null;
+        temp = CreateItem();
+        temp.gameObject.SetActive(true);
+        return temp;
     }
 }

@@ -12,9 +12,6 @@ public class MiniGun : RangeWeapon
         {
             Vector3 angle = weaponHolder.transform.rotation.eulerAngles;
 
-            data.coolDownFinish = Time.time + data.coolDown; 
-            data.ammo--; 
-
             Vector3 position = weaponHolder.position + weaponHolder.Direction * 3.0f;
 
             angle.z -= Random.Range(-10, 10);
@@ -22,6 +19,8 @@ public class MiniGun : RangeWeapon
 
             if (bullet != null)
             {
+                data.coolDownFinish = Time.time + data.coolDown; 
+                data.ammo--; 
                 bullet.Fire(weaponHolder.owner, position, Quaternion.Euler(angle),
                     Utilities.DegtoVector2(angle.z) * speed, data.damage,data.range,data.minDamageRange,data. minDamagePergentage);
             }

@@ -45,7 +45,7 @@ public static class GameMath
     public static float AngleOfPoints(Vector3 v1, Vector3 v2)
     {
         Vector3 p1 = new Vector3(v2.x - v1.x, v2.y - v1.y, v2.z - v1.z);
-        Vector3 p2 = new Vector3(v1.x + 1, 0, 0);
+        Vector3 p2 = new Vector3(1, 0, 0);
 
         return (Mathf.Acos(VectorDot(p1, p2) / (VectorNorm(p1) * VectorNorm(p2)))) * Mathf.Rad2Deg - 90;
     }

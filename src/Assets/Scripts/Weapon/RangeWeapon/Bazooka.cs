@@ -20,7 +20,7 @@ public class Bazooka : RangeWeapon
             rocket.enabled = true;
             transform.position = weaponHolder.position + weaponHolder.Direction * 2f;
             rigidbody.velocity = weaponHolder.Direction * speed;
-            StartCoroutine(WaitForDie(weaponHolder.position + weaponHolder.Direction * data.range));
+            StartCoroutine(WaitForDie(weaponHolder.position));
         }
     }
 
@@ -31,13 +31,14 @@ public class Bazooka : RangeWeapon
     public override void Drop()
     {
         base.Drop();
+        sended = false;
         BazookaPool.Instance.ReturnItem(this);
     }
 
     IEnumerator WaitForDie(Vector3 position)
     {
         float distance = 0f;
-        while ((distance = data.range - Vector3.Distance(weaponHolder.position, transform.position)) > 0)
+        while ((distance = data.range - Vector3.Distance(position, transform.position)) > 0)
         {
             yield return null;
         }

@@ -42,6 +42,7 @@ public class Bullet : MonoBehaviour
         this.damage = damage;
         this.range = range;
         this.minDamageRange = minDamageRange;
+        travelDistance = 0f;
         dieRoutine = StartCoroutine(WaitForDie(position));
         tail.enabled = true;
         IsAlive = true;
@@ -82,6 +83,7 @@ public class Bullet : MonoBehaviour
 
     void OnTriggerEnter2D(Collider2D coll)
     {
+        if (!IsAlive) return;
         if (coll.gameObject.layer == GameLayers.Wall.Value)
         {
             if (coll.CompareTag("Wall"))

@@ -29,6 +29,7 @@ public class ChargeableLaser : RangeWeapon
         SetLaserPositions(Utilities.v3_one * 500f, Utilities.v3_one * 500f);
         SetLaserWidth(width);
         offset = Vector2.zero;
+        charged = false;
     }
 
     public void SetLaserWidth(float width)

@@ -37,6 +37,8 @@ public class FlamePool : Pool<Flame>
             temp.gameObject.SetActive(true);
             return temp;
         }
-        return null;
+        temp = CreateItem();
+        temp.gameObject.SetActive(true);
+        return temp;
     }
 }

@@ -302,6 +302,7 @@ public class MapGenerator : MonoBehaviour
         for (int i = 0; i < idleWeaponList.Count; i++)
         {
             var idleWeapon = idleWeaponList[i].GetComponent<IdleRangeWeapon>();
+            if (idleWeapon == null) continue;
             idleWeapon.SetData(GameManager.Instance.GetRangeWeapon(idleWeapon.Data.type));
         }
     }
