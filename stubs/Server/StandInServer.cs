@@ -19,8 +19,8 @@ namespace StandIn
         public const string PrivacyText = "Privacy Policy: we keep your advertising id and your consent answer.";
         public const string TermsText = "Terms of Use: play fair.";
 
-        /// <summary>The GDPR API's success status: the client takes a status whose hundreds digit is 0 as success.</summary>
-        const int Success = 1000;
+        /// <summary>The GDPR API's success status: the client takes a status whose hundreds digit is 2 as success.</summary>
+        const int Success = 200;
 
         readonly HttpListener listener = new HttpListener();
         readonly string crossPromotionSecret;

@@ -59,11 +59,37 @@ namespace Game.Tests
             Assert.Contains("titleText: Privacy Policy", screens[2]);
             Assert.True(accepting.Static("DalraVo.TransportLayer.TransportLayer", "AnalyticManager").IsEnabled());
             Assert.Contains("\"consent\":\"all\"", Run.Server.Consents.Last());
+            Assert.True(accepting.Static("DalraVo.GDPRService.GDPRService", "instance").IsCompliant());
 
-            var refusing = new InProcess(new Run());
-            refusing.Play("wait 1", "tap GDPRCanvas/Dialog/positiveButton", "tap GDPRCanvas/Dialog/negativeButton", "wait 1");
+            // the settings open once each time, and a request for one's data is no delete request
+            var events = new System.Collections.Generic.List<string>();
+            void On(string name, Delegate handler) { var e = accepting.Type("DalraVo.GDPRService.GDPRService").GetEvent(name); e.AddEventHandler(null, Delegate.CreateDelegate(e.EventHandlerType, handler, "Invoke")); }
+            On("OnAnalyticsEvent", (Action<string>)events.Add);
+            On("OnDeleteRequest", (Action)(() => events.Add("delete")));
+            var gdpr = accepting.Static("DalraVo.GDPRService.GDPRService", "instance");
+            gdpr.ShowSettings();
+            accepting.Play("wait 1", "tap GDPRCanvas/SettingsDialog/closeButton");
+            gdpr.ShowSettings();
+            accepting.Play("wait 1", "tap GDPRCanvas/SettingsDialog/positiveButton", "tap GDPRCanvas/DataRequestDialog/positiveButton", "wait 1");
+            Assert.Equal(2, events.Count(e => e == "UI_Dialog_Settings"));
+            Assert.DoesNotContain("delete", events);
+
+            // refused offline, and a new session starts before the refusal is sent: it is sent once back online
+            var refused = new Run();
+            var refusing = new InProcess(refused);
+            var reachability = refusing.Type("UnityEngine.Application").GetProperty("internetReachability");
+            refusing.Play("wait 1", "tap GDPRCanvas/Dialog/positiveButton");
+            reachability.SetValue(null, Enum.ToObject(reachability.PropertyType, 0));
+            refusing.Play("tap GDPRCanvas/Dialog/negativeButton");
+            var engine = refusing.Type("UnityEngine.Engine");
+            engine.GetMethod("ApplicationPause").Invoke(null, new object[] { true });
+            refusing.Type("DalraVo.TransportLayer.SessionCounter").GetField("pauseTime", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, DateTime.Now.AddSeconds(-61));
+            engine.GetMethod("ApplicationPause").Invoke(null, new object[] { false });
+            reachability.SetValue(null, Enum.ToObject(reachability.PropertyType, 2));
+            refusing.Play("wait 1");
             Assert.False(refusing.Static("DalraVo.TransportLayer.TransportLayer", "AnalyticManager").IsEnabled());
             Assert.Contains("GDPR - Consent changed to: False", refusing.Output.ToString());
+            Assert.Equal(1, refused.Int("GDPR_PRIVACY_CONSENT_SENT"));
         }
 
 
@@ -101,6 +127,15 @@ namespace Game.Tests
             game.Play("wait 1");
             Assert.Equal(sessions + 1, (int)game.Static("DalraVo.TransportLayer.SessionCounter", "SessionCount"));
             Assert.Equal(requests + 1, Run.Server.Requests.Count(r => r == "POST /api/v1/ad"));
+
+            // the days in a row: the same day on a German device, then after days away
+            string day(int offset) => DateTime.UtcNow.AddDays(offset).ToString(System.Globalization.CultureInfo.InvariantCulture);
+            var german = new InProcess(Returning($", \"LastSessionDate\": \"{day(0)}\", \"ConsecutiveDayCount\": 4"), culture: "de-DE");
+            german.Play("wait 1");
+            Assert.Equal(4, (int)german.Static("DalraVo.TransportLayer.SessionCounter", "ConsecutiveDayCount"));
+            var away = new InProcess(Returning($", \"LastSessionDate\": \"{day(-3)}\", \"ConsecutiveDayCount\": 4"));
+            away.Play("wait 1");
+            Assert.Equal(0, (int)away.Static("DalraVo.TransportLayer.SessionCounter", "ConsecutiveDayCount"));
         }
 
         [Fact]

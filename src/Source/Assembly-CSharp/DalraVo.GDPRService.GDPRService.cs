@@ -256,7 +256,8 @@ namespace DalraVo.GDPRService {
 
             if (PlayerPrefs.HasKey(COMPLIANT)) {
                 //Send result
-                OnUserCompliancyChanged(IsCompliant());
+                if (OnUserCompliancyChanged != null)
+                    OnUserCompliancyChanged(IsCompliant());
 
                 //If the user is compliant show the dialogs
                 if (PlayerPrefs.GetInt(COMPLIANT, 0) == 1) {
@@ -281,6 +282,7 @@ namespace DalraVo.GDPRService {
 
         private void Reset() {
             StopAllCoroutines();
+            sendingConsent = false;
             if (dialog != null)
                 dialog.Hide();
             if (smallDialog != null)
@@ -320,7 +322,7 @@ namespace DalraVo.GDPRService {
                     
                     //Check status code
                     GDPRResponse dgpr_response = JsonUtility.FromJson<GDPRResponse>(request.downloadHandler.text);
-                    if (dgpr_response.status / 100 % 10 == 0) {
+                    if (dgpr_response.status / 100 % 10 == 2) {
 
                         //Set compliant if the response is success
                         SetCompliancy(dgpr_response.data.gdpr_compliant);
@@ -345,6 +347,7 @@ namespace DalraVo.GDPRService {
                     OnUserCompliancyChanged(IsCompliant());
                 
             }
+            request.Dispose();
 
             //Update Last Check
             PlayerPrefs.SetString(LAST_UPDATE, GetUTCTimeAsMilliseconds() + "");
@@ -382,7 +385,7 @@ namespace DalraVo.GDPRService {
 
                     //Check status code
                     GDPRResponse dgpr_response = JsonUtility.FromJson<GDPRResponse>(request.downloadHandler.text);
-                    if (dgpr_response.status / 100 % 10 == 0 && dgpr_response.data.is_modified) {
+                    if (dgpr_response.status / 100 % 10 == 2 && dgpr_response.data.is_modified) {
                         if (OnAnalyticsEvent != null) OnAnalyticsEvent(Event_Policy_Updated);
                         PlayerPrefs.SetInt(PRIVACY_CONSENT, -1);
                         PlayerPrefs.SetString(PRIVACY_HASH, dgpr_response.data.hash);
@@ -395,6 +398,7 @@ namespace DalraVo.GDPRService {
 
                 //Check Terms and Conditions
                 if (OnAnalyticsEvent != null) OnAnalyticsEvent(Event_Update_Terms);
+                request.Dispose();
                 request = new UnityWebRequest(TERMS_URL + API_KEY + "&version=" + PlayerPrefs.GetString(TERMS_HASH), UnityWebRequest.kHttpVerbGET);
                 request.downloadHandler = new DownloadHandlerBuffer();
                 request.SetRequestHeader("Content-Type", "application/json");
@@ -405,7 +409,7 @@ namespace DalraVo.GDPRService {
 
                         //Check status code
                         GDPRResponse dgpr_response = JsonUtility.FromJson<GDPRResponse>(request.downloadHandler.text);
-                        if (dgpr_response.status / 100 % 10 == 0 && dgpr_response.data.is_modified) {
+                        if (dgpr_response.status / 100 % 10 == 2 && dgpr_response.data.is_modified) {
                             if (OnAnalyticsEvent != null) OnAnalyticsEvent(Event_Terms_Updated);
                             PlayerPrefs.SetInt(TERMS_ACCEPTENCE, 0);
                             if (OnTermsAcceptanceChanged != null)
@@ -436,6 +440,7 @@ namespace DalraVo.GDPRService {
                     OnUpdateDone();
 
             }
+            request.Dispose();
         }
 
         public void ShowDialogsIfNeeded() {
@@ -471,7 +476,7 @@ namespace DalraVo.GDPRService {
         private void ShowConsentDialog() {
 
             //We did not get a valid add identfier, dont show dialog
-            if (advertisingId.Equals("NA")){
+            if (advertisingId == "NA"){
                 OnConsentGiven();
 
                 //Unblock User
@@ -552,9 +557,9 @@ namespace DalraVo.GDPRService {
         /// </summary>
         private IEnumerator SendConsentInfo() {
 
-            //In case the consent dialog is spamed this variable sonly allows once one send request
-            if (sendingConsent)
-                yield break;
+            //In case the consent dialog is spamed this variable sonly allows one send request at once
+            while (sendingConsent)
+                yield return null;
             sendingConsent = true;
 
             UnityWebRequest request = new UnityWebRequest(CONSENT_URL + API_KEY, UnityWebRequest.kHttpVerbPOST);
@@ -601,6 +606,7 @@ namespace DalraVo.GDPRService {
                 }
             }
 
+            request.Dispose();
             sendingConsent = false;
         }
 
@@ -646,6 +652,7 @@ namespace DalraVo.GDPRService {
                 if (OnAnalyticsEvent != null) OnAnalyticsEvent(GetNetworkErrorEventString("Compliancy", request.responseCode, request.isNetworkError, request.error));
                 ShowErrorDialog();
             }
+            request.Dispose();
 
             Loading = false;
         }
@@ -695,6 +702,7 @@ namespace DalraVo.GDPRService {
                 if (OnAnalyticsEvent != null) OnAnalyticsEvent(GetNetworkErrorEventString("Compliancy", request.responseCode, request.isNetworkError, request.error));
                 ShowErrorDialog();
             }
+            request.Dispose();
 
             Loading = false;
         }
@@ -747,6 +755,7 @@ namespace DalraVo.GDPRService {
         /// Opens Settings dialog.
         /// </summary>
         private void OpenSettings() {
+            OnUpdateDone -= OpenSettings;
 
             //Send analytics event that the dialog is opened
             if (OnAnalyticsEvent != null) OnAnalyticsEvent(Event_DialogSettings);
@@ -771,7 +780,7 @@ namespace DalraVo.GDPRService {
             settingsDialog.SetCancelable(false);
             settingsDialog.SetAutoHide(false);
             settingsDialog.ActivateNegativeButton(true);
-            if (advertisingId.Equals("NA") || !IsCompliant())
+            if (advertisingId == "NA" || !IsCompliant())
                 settingsDialog.ActivateNeutralButton(false);
 
             settingsDialog.Show();
@@ -795,10 +804,6 @@ namespace DalraVo.GDPRService {
             dataRequestDialog.ActivateNegativeButton(true);
             dataRequestDialog.AddOnPositiveListener(delegate {
                 StartCoroutine(SendInfoRequest(dataRequestDialog.GetData()));
-
-                //Send that the info is deleted
-                if (OnDeleteRequest != null)
-                    OnDeleteRequest();
             });
             dataRequestDialog.Show();
         }

@@ -93,8 +93,8 @@ namespace DalraVo.TransportLayer
             gameObject.name = "TransportLayer";
 
             /* Configs Start*/
-            MoPubAdManagerConfig = AndroidMoPubAdManagerConfig;
-            UnityAdsManagerConfig = AndroidUnityAdsManagerConfig;
+            MoPubAdManagerConfig = Application.platform == RuntimePlatform.IPhonePlayer ? IOSMoPubAdManagerConfig : AndroidMoPubAdManagerConfig;
+            UnityAdsManagerConfig = Application.platform == RuntimePlatform.IPhonePlayer ? IOSUnityAdsManagerConfig : AndroidUnityAdsManagerConfig;
 
             /* Configs End*/
 

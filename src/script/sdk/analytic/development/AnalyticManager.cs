@@ -176,6 +176,7 @@ namespace DalraVo.TransportLayer.Development
                             {
                                 messageBuilder.Append(" - Dont Send");
                             }
+                            break;
                         }
                     }
                 }
@@ -215,6 +216,7 @@ namespace DalraVo.TransportLayer.Development
                             {
                                 messageBuilder.Append(" - Dont Send");
                             }
+                            break;
                         }
                     }
                 }
@@ -254,6 +256,7 @@ namespace DalraVo.TransportLayer.Development
                             {
                                 messageBuilder.Append(" - Dont Send");
                             }
+                            break;
                         }
                     }
                 }
@@ -292,6 +295,7 @@ namespace DalraVo.TransportLayer.Development
                             {
                                 messageBuilder.Append(" - Dont Send");
                             }
+                            break;
                         }
                     }
                 }
@@ -338,11 +342,12 @@ namespace DalraVo.TransportLayer.Development
                             {
                                 messageBuilder.Append(" - Dont Send");
                             }
+                            break;
                         }
                     }
                 }
 
-                int closestValue = valueList.Find(n => n <= value);
+                int closestValue = valueList.LastOrDefault(n => n <= value);
                 messageBuilder.AppendFormat("closestValue : {0}", closestValue);
 
                 Log(messageBuilder.ToString());

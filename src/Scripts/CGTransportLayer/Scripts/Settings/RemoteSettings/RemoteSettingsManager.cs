@@ -54,8 +54,8 @@ namespace DalraVo.TransportLayer
             TransportLayer.Instance.AdManagerParametersConfig.interstitialRequestWaitIntervals = RemoteSettingsData.adManager.interstitialRequestWaitIntervals;
             TransportLayer.Instance.AdManagerParametersConfig.rewardedRequestWaitIntervals = RemoteSettingsData.adManager.rewardedRequestWaitIntervals;
 
-            TransportLayer.Instance.AdManagerParametersConfig.unityAdsEnabled = RemoteSettingsData.adManager.unityAdsEnabledForAndroid;
-            TransportLayer.Instance.AdManagerParametersConfig.mopubEnabled = RemoteSettingsData.adManager.mopubEnabledForAndroid;
+            TransportLayer.Instance.AdManagerParametersConfig.unityAdsEnabled = Application.platform == RuntimePlatform.IPhonePlayer ? RemoteSettingsData.adManager.unityAdsEnabledForIOS : RemoteSettingsData.adManager.unityAdsEnabledForAndroid;
+            TransportLayer.Instance.AdManagerParametersConfig.mopubEnabled = Application.platform == RuntimePlatform.IPhonePlayer ? RemoteSettingsData.adManager.mopubEnabledForIOS : RemoteSettingsData.adManager.mopubEnabledForAndroid;
         }
     }
 }

@@ -56,14 +56,14 @@ namespace DalraVo.TransportLayer
         {
             if(LastSessionDate == "None")
             {
-                LastSessionDate = DateTime.UtcNow.ToString();
+                LastSessionDate = DateTime.UtcNow.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 
             }
             
-            if (DateTime.UtcNow.Date > (Convert.ToDateTime(LastSessionDate)).Date)
+            if (DateTime.UtcNow.Date > (Convert.ToDateTime(LastSessionDate, System.Globalization.CultureInfo.InvariantCulture)).Date)
             {
-                ConsecutiveDayCount += 1;
-                LastSessionDate = DateTime.UtcNow.ToString();
+                ConsecutiveDayCount = (DateTime.UtcNow.Date - Convert.ToDateTime(LastSessionDate, System.Globalization.CultureInfo.InvariantCulture).Date).Days == 1 ? ConsecutiveDayCount + 1 : 0;
+                LastSessionDate = DateTime.UtcNow.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 
