@@ -329,7 +329,8 @@ namespace DalraVo.GDPRService {
 
                         if (OnUserCompliancyChanged != null)
                             OnUserCompliancyChanged(IsCompliant());
-                    }
+                    } else if (OnUserCompliancyChanged != null)
+                        OnUserCompliancyChanged(IsCompliant());
                     
                 } catch (Exception exception) {
                     Debug.LogWarning("GDPR - " + exception.Message);
