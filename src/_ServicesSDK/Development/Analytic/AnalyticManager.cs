@@ -10,7 +10,8 @@ namespace DalraVo.TransportLayer.Development
     {
         #region Fields
 
-        private bool isEnabled = false;      private bool isInitialized = false;
+        private bool isEnabled = false;
+        private bool isInitialized = false;
         #endregion
 
         #region Contructor
@@ -369,7 +370,9 @@ namespace DalraVo.TransportLayer.Development
         void Log(string log)
         {
 
-        }        public void OnApplicationPause(bool paused)
+        }
+
+        public void OnApplicationPause(bool paused)
         {
         }
     }
