@@ -56,8 +56,7 @@ namespace DalraVo.TransportLayer.Production
             this.container = container;
             advertisingId = null;
             headers.Add("Content-Type","application/json");
-            RuntimePlatform platform = Application.platform;
-            runtimePlatform = platform.ToString();
+            runtimePlatform = Application.platform.ToString();
             runtimePlatform = RuntimePlatform.Android.ToString();
             result = null;
             API_KEY = config.API_KEY;
