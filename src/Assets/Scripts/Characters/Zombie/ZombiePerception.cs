@@ -456,11 +456,11 @@ public class ZombiePerception : MonoBehaviour
                 {
                     if (temp.type == RangeWeaponType.MiniGun || temp.type == RangeWeaponType.Flame || temp.type == RangeWeaponType.Laser)
                     {
-                        hitCount = (int)(target.Health / temp.damage);
+                        hitCount = target.Health / temp.damage;
                     }
                     else
                     {
-                        hitCount = (int)(target.Health / (temp.damage / 2));
+                        hitCount = target.Health / (temp.damage / 2);
                     }
                 }
 
@@ -477,7 +477,7 @@ public class ZombiePerception : MonoBehaviour
         {
             if (target.Mode == WeaponMode.Melee)
             {
-                time = Mathf.CeilToInt((int)(target.Health / attacker.meleeWeapon.Data.damage))* attacker.meleeWeapon.Data.coolDown;
+                time = Mathf.CeilToInt(target.Health / attacker.meleeWeapon.Data.damage)* attacker.meleeWeapon.Data.coolDown;
             }
             else if (distance < this.criticDist)
             {
@@ -500,11 +500,11 @@ public class ZombiePerception : MonoBehaviour
                     {
                         if (temp.type == RangeWeaponType.MiniGun || temp.type == RangeWeaponType.Flame || temp.type == RangeWeaponType.Laser)
                         {
-                            time = Mathf.CeilToInt((int)(target.Health / temp.damage)) * temp.coolDown;
+                            time = Mathf.CeilToInt(target.Health / temp.damage) * temp.coolDown;
                         }
                         else
                         {
-                            time = Mathf.CeilToInt((int)(target.Health / (temp.damage / 2))) * temp.coolDown;
+                            time = Mathf.CeilToInt(target.Health / (temp.damage / 2)) * temp.coolDown;
                         }
                     }
                 }
