@@ -67,18 +67,18 @@ public class ZombiePerception : MonoBehaviour
         
         if (hit && hit.collider != null)
         {
-            var val = hit.collider;
-            if (val.gameObject.layer == GameLayers.Character.Value)
+            var hitCollider = hit.collider;
+            if (hitCollider.gameObject.layer == GameLayers.Character.Value)
             {
-                if (val.transform.parent.GetComponent<Character>().Index != this.owner.Index)
+                if (hitCollider.transform.parent.GetComponent<Character>().Index != this.owner.Index)
                 {
-                    return val;
+                    return hitCollider;
                 }
 
                 return null;
             }
             
-            return val;
+            return hitCollider;
         }
 
         return null;
@@ -451,16 +451,16 @@ public class ZombiePerception : MonoBehaviour
         {
             if (attacker.rangeWeapon.Weapon != null)
             {
-                var temp = attacker.rangeWeapon.Weapon.Data;
-                if (distance < temp.range)
+                var weapon = attacker.rangeWeapon.Weapon.Data;
+                if (distance < weapon.range)
                 {
-                    if (temp.type == RangeWeaponType.MiniGun || temp.type == RangeWeaponType.Flame || temp.type == RangeWeaponType.Laser)
+                    if (weapon.type == RangeWeaponType.MiniGun || weapon.type == RangeWeaponType.Flame || weapon.type == RangeWeaponType.Laser)
                     {
-                        hitCount = target.Health / temp.damage;
+                        hitCount = target.Health / weapon.damage;
                     }
                     else
                     {
-                        hitCount = target.Health / (temp.damage / 2);
+                        hitCount = target.Health / (weapon.damage / 2);
                     }
                 }
 
@@ -488,23 +488,23 @@ public class ZombiePerception : MonoBehaviour
         {
             if (attacker.rangeWeapon.Weapon != null)
             {
-                var temp = attacker.rangeWeapon.Weapon.Data;
-                if (temp.ammo > 0)
+                var weapon = attacker.rangeWeapon.Weapon.Data;
+                if (weapon.ammo > 0)
                 {
                     if (distance < this.criticDist)
                     {
                         time = 0;
                         return time;
                     }
-                    if (distance < temp.range)
+                    if (distance < weapon.range)
                     {
-                        if (temp.type == RangeWeaponType.MiniGun || temp.type == RangeWeaponType.Flame || temp.type == RangeWeaponType.Laser)
+                        if (weapon.type == RangeWeaponType.MiniGun || weapon.type == RangeWeaponType.Flame || weapon.type == RangeWeaponType.Laser)
                         {
-                            time = Mathf.CeilToInt(target.Health / temp.damage) * temp.coolDown;
+                            time = Mathf.CeilToInt(target.Health / weapon.damage) * weapon.coolDown;
                         }
                         else
                         {
-                            time = Mathf.CeilToInt(target.Health / (temp.damage / 2)) * temp.coolDown;
+                            time = Mathf.CeilToInt(target.Health / (weapon.damage / 2)) * weapon.coolDown;
                         }
                     }
                 }
