@@ -283,8 +283,7 @@ public class CandyBagPerception : MonoBehaviour
 					predictedPosition = targetCharacter.position + missRange;
 					heading += Steering.Seek(owner.MoveDirection, predictedPosition, owner.position, owner.Speed);
 				
-					Quaternion thisRotation = transform.rotation;
-					Vector3 thisRotationEulerAngle = thisRotation.eulerAngles;
+					Vector3 thisRotationEulerAngle = transform.rotation.eulerAngles;
 					angle = Mathf.DeltaAngle(thisRotationEulerAngle.z, Utilities.Angle(owner.position, predictedPosition));
 					Debug.DrawLine(owner.position, predictedPosition, Color.yellow);
 				}
@@ -292,8 +291,7 @@ public class CandyBagPerception : MonoBehaviour
 				{
 					runPos = owner.position - owner.MoveDirection * missMultiplier + missRange;
 					heading += Steering.Seek(owner.MoveDirection, runPos, owner.position, owner.Speed);
-					Quaternion thisRotation = transform.rotation;
-					Vector3 thisRotationEulerAngle = thisRotation.eulerAngles;
+					Vector3 thisRotationEulerAngle = transform.rotation.eulerAngles;
 					angle = Mathf.DeltaAngle(thisRotationEulerAngle.z, Utilities.Angle(owner.position, targetCharacter.position));
 					Debug.DrawLine(owner.position, runPos, Color.red);
 				}

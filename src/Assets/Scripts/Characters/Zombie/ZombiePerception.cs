@@ -259,9 +259,7 @@ public class ZombiePerception : MonoBehaviour
                     target = this.targetCharacter.position + missRange;
                     steer += Steering.Seek(this.owner.MoveDirection, target, this.owner.position, this.owner.Speed);
 
-                    Quaternion rotation = transform.rotation;
-
-                    Vector3 rot = rotation.eulerAngles;
+                    Vector3 rot = transform.rotation.eulerAngles;
                     
                     angle = Mathf.DeltaAngle(rot.z, Utilities.Angle(this.owner.position, target));
                     
@@ -272,9 +270,7 @@ public class ZombiePerception : MonoBehaviour
                     this.runPos = (owner.position - this.owner.MoveDirection * missMultiplier) + this.missRange;
                     steer += Steering.Seek(this.owner.MoveDirection, this.runPos, this.owner.position, this.owner.Speed);
                     
-                    Quaternion rotation = transform.rotation;
-                    
-                    Vector3 rot = rotation.eulerAngles;
+                    Vector3 rot = transform.rotation.eulerAngles;
                     
                     angle = Mathf.DeltaAngle(rot.z, Utilities.Angle(this.owner.position, this.targetCharacter.position));
                     Debug.DrawLine(this.owner.position, this.runPos, Color.red);
