@@ -39,7 +39,7 @@ public class ChickenManager : Pool<Chicken>
             }
         }
         item.gameObject.SetActive(false);
-        item.position = (Vector2)initialPosition;
+        item.position = initialPosition;
 	    item.rigidbody.transform.localScale = new Vector3(1f,1f,1f);
         item.IndexInField = 0;
         base.ReturnItem(item);
@@ -61,7 +61,7 @@ public class ChickenManager : Pool<Chicken>
         {
             chickenOnField[i].Kill();
             chickenOnField[i].gameObject.SetActive(false);
-            chickenOnField[i].position = (Vector2)initialPosition;
+            chickenOnField[i].position = initialPosition;
             chickenOnField[i].rigidbody.transform.localScale = new Vector3(1f,1f,1f);
             base.ReturnItem(chickenOnField[i]);
         }

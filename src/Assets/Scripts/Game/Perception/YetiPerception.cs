@@ -82,7 +82,7 @@ public class YetiPerception : MonoBehaviour
     public Collider2D GetItemOnWay(float angle)
     {
      
-        var raycast = Physics2D.BoxCast((Vector2)(owner.position + owner.MoveDirection), new Vector2(3, 1), 0, Utilities.DegtoVector2(angle), 2, 1 << GameLayers.Tree.Value | 1 << GameLayers.Box.Value);
+        var raycast = Physics2D.BoxCast(owner.position + owner.MoveDirection, new Vector2(3, 1), 0, Utilities.DegtoVector2(angle), 2, 1 << GameLayers.Tree.Value | 1 << GameLayers.Box.Value);
         Debug.DrawRay(owner.position + owner.MoveDirection, owner.MoveDirection * 3);
         if (raycast != false && raycast.collider != null)
         {
@@ -111,7 +111,7 @@ public class YetiPerception : MonoBehaviour
 
         Character enemyCharacter;
         List<Character> enemyChars = new List<Character>();
-        var targetLength = Physics2D.OverlapCircleNonAlloc((Vector2)transform.position, perceptionRange, colliders, 1 << GameLayers.Tree.Value | 1 << GameLayers.Weapon.Value | 1 << GameLayers.Box.Value | 1 << GameLayers.HitBox.Value | 1 << GameLayers.Wall.Value);
+        var targetLength = Physics2D.OverlapCircleNonAlloc(transform.position, perceptionRange, colliders, 1 << GameLayers.Tree.Value | 1 << GameLayers.Weapon.Value | 1 << GameLayers.Box.Value | 1 << GameLayers.HitBox.Value | 1 << GameLayers.Wall.Value);
 
         for (int i = 0; i < targetLength; i++)
         {

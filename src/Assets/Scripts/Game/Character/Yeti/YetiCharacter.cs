@@ -229,7 +229,7 @@ public class YetiCharacter : Character
     {
         if (_target != null && _target.IsAlive)
         {
-            rotationDirection = Vector3.Lerp(rotationDirection, GameMath.DirectionCalculate(rigidbody.position, _target.rigidbody.position), (float)8 * Time.deltaTime);
+            rotationDirection = Vector3.Lerp(rotationDirection, GameMath.DirectionCalculate(rigidbody.position, _target.rigidbody.position), 8f * Time.deltaTime);
         }
     }
 
