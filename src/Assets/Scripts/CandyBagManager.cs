@@ -42,8 +42,7 @@ public class CandyBagManager : Pool<CandyBag>
     {
         for (int i = 0, iMax = candyBagOnField.Count; i < iMax; i++)
         {
-            bool isEqual = candyBagOnField[i].Index == item.Index;
-            if (isEqual)
+            if (candyBagOnField[i].Index == item.Index)
             {
                 candyBagOnField.RemoveAt(i);
                 break;

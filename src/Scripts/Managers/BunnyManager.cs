@@ -39,10 +39,9 @@ public class BunnyManager : Pool<Bunny>
 
     public override void ReturnItem(Bunny item)
     {
-        bool result;
         for (int i = 0, len = bunnyOnField.Count; i < len; i++)
         {
-            if (result = bunnyOnField[i].Index == item.Index)
+            if (bunnyOnField[i].Index == item.Index)
             {
                 bunnyOnField.RemoveAt(i);
                 break;

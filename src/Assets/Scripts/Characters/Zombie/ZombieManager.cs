@@ -44,9 +44,7 @@ public class ZombieManager : Pool<ZombieCharacter>
 
         this.SetInitialPosition(Utilities.v3_one * -2000);
 
-        int zombieCount = Values.Instance.ZombieCount;
-        
-        this.Warm(zombieCount);
+        this.Warm(Values.Instance.ZombieCount);
     }
 
     public override void ReturnItem(ZombieCharacter item)

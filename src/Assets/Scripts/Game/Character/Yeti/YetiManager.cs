@@ -49,8 +49,7 @@ public class YetiManager : Pool<YetiCharacter>
         int j = 0;
         while (yetiOnField.Count > j)
         {
-            var isActive = yetiOnField[j].Index == item.Index ? true : false;
-            if(isActive)
+            if(yetiOnField[j].Index == item.Index)
             {
                 yetiOnField.RemoveAt(j);
                 break;
