@@ -91,7 +91,7 @@ public class BunnyManager : Pool<Bunny>
         spawning = true;
         Vector3 target;
         int tries;
-        bool isLoading;
+        bool isInsideOfLOD;
         while (spawnCount > 0)
         {
             tries = 0;
@@ -99,10 +99,10 @@ public class BunnyManager : Pool<Bunny>
             {
                 tries++;
                 target = GameManager.Instance.GetRandomPosition(UI.Instance.viewVector.magnitude * 5f / 2f);
-                isLoading = FollowingCamera.Instance.IsInsideOfLOD(target);
-            } while (tries < 10 && isLoading);
+                isInsideOfLOD = FollowingCamera.Instance.IsInsideOfLOD(target);
+            } while (tries < 10 && isInsideOfLOD);
 
-            if (!isLoading)
+            if (!isInsideOfLOD)
             {
                 var bunny = GetItem();
                 if (bunny != null)
