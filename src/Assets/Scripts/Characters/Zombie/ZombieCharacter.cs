@@ -94,11 +94,11 @@ public class ZombieCharacter : Character
 
     public override void GetHit(int amount, Character enemy = null)
     {
-        var shouldDead = IsAlive;
+        var wasAlive = IsAlive;
         base.GetHit(amount, enemy);
         this.Hiding = false;
 
-        if (Health <= 0 && shouldDead != IsAlive && enemy != null && enemy.Index == GameManager.Instance.playerCharacter.Index && isZombie)
+        if (Health <= 0 && wasAlive != IsAlive && enemy != null && enemy.Index == GameManager.Instance.playerCharacter.Index && isZombie)
         {
             ScoreManager.TotalZombieKillCount += 1;
             NotificationScreen.Instance.PushNotification("You killed Zombie", string.Format("{0} star collected", 1));
