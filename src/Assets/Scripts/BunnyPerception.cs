@@ -409,16 +409,16 @@ public class BunnyPerception : MonoBehaviour
     private Transform GetClosestObjectInList(List<Collider2D> list)
     {
         Transform closest = null;
-        float closestDistSqr = float.MaxValue;
+        float closestDistance = float.MaxValue;
         float distance;
 
 
         for (int i = 0; i < list.Count; i++)
         {
-            if ((distance = Vector3.Distance(owner.position, list[i].transform.position)) < closestDistSqr)
+            if ((distance = Vector3.Distance(owner.position, list[i].transform.position)) < closestDistance)
             {
                 closest = list[i].transform;
-                closestDistSqr = distance;
+                closestDistance = distance;
             }
         }
         return closest;
@@ -428,16 +428,16 @@ public class BunnyPerception : MonoBehaviour
     private IdleRangeWeapon GetClosestRangeWeapon()
     {
         IdleRangeWeapon closest = null;
-        float closestDistSqr = float.MaxValue;
+        float closestDistance = float.MaxValue;
         float distance;
 
 
         for (int i = 0; i < rangeWeapons.Count; i++)
         {
-            if ((distance = Vector3.Distance(owner.position, rangeWeapons[i].transform.position)) < closestDistSqr)
+            if ((distance = Vector3.Distance(owner.position, rangeWeapons[i].transform.position)) < closestDistance)
             {
                 closest = rangeWeapons[i];
-                closestDistSqr = distance;
+                closestDistance = distance;
             }
         }
         return closest;
@@ -446,7 +446,7 @@ public class BunnyPerception : MonoBehaviour
     private IdleRangeWeapon GetClosestRangeWeapon(RangeWeaponType rangeType)
     {
         IdleRangeWeapon closest = null;
-        float closestDistSqr = float.MaxValue;
+        float closestDistance = float.MaxValue;
         float distance;
 
 
@@ -454,10 +454,10 @@ public class BunnyPerception : MonoBehaviour
         {
             if (rangeWeapons[i].Data.type == rangeType && rangeWeapons[i].Data.ammo > 0)
             {
-                if ((distance = Vector3.Distance(owner.position, rangeWeapons[i].transform.position)) < closestDistSqr)
+                if ((distance = Vector3.Distance(owner.position, rangeWeapons[i].transform.position)) < closestDistance)
                 {
                     closest = rangeWeapons[i];
-                    closestDistSqr = distance;
+                    closestDistance = distance;
                 }
             }
         }
