@@ -126,14 +126,11 @@ public class SkinCollection : MonoBehaviour
         {
             if (skinItems[i].skinType == SkinType.Condition && !skinItems[i].Opened)
             {
-                var condition2 = SkinStoreManager.Instance.SkinStore;
-
-                if (condition2.skins[skinItems[i].skinIndex].skinCondition == condition)
+                if (SkinStoreManager.Instance.SkinStore.skins[skinItems[i].skinIndex].skinCondition == condition)
                 {
                     if(condition == SkinCondition.VictoryTime)
                     {
-                        var condition3 = SkinStoreManager.Instance.SkinStore;
-                        if (condition3.skins[skinItems[i].skinIndex].limit >= value)
+                        if (SkinStoreManager.Instance.SkinStore.skins[skinItems[i].skinIndex].limit >= value)
                         {
                             skinItems[i].OpenItem();
                             if (skinItems[i].skinSeason == SkinItem.SkinSeason.WinterEvent)
