@@ -101,8 +101,7 @@ namespace DalraVo.Ranking
 
         private int GetPreviousRankID()
         {
-            SubRank previousRank = CurrentRank;
-            if (previousRank.subRankId > 0)
+            if (CurrentRank.subRankId > 0)
             {
                 return CurrentRank.subRankId - 1;
             }
@@ -112,8 +111,7 @@ namespace DalraVo.Ranking
 
         private int GetNextRankID()
         {
-            SubRank nextRank = CurrentRank;
-            if (nextRank.subRankId < LevellingData.RankCount - 1)
+            if (CurrentRank.subRankId < LevellingData.RankCount - 1)
             {
                 return CurrentRank.subRankId + 1;
             }
