@@ -27,36 +27,36 @@ public class EventColorChanger : MonoBehaviour
 	{
 		if (GameManager.Instance.isEventPlayActive)
 		{
-			if ((bool)GetComponent<Image>())
+			if (GetComponent<Image>())
 			{
 				GetComponent<Image>().color = EventUiColor;
 			}
-			else if ((bool)GetComponent<TextMeshProUGUI>())
+			else if (GetComponent<TextMeshProUGUI>())
 			{
 				GetComponent<TextMeshProUGUI>().color = EventUiColor;
 			}
-			else if ((bool)GetComponent<TextMesh>())
+			else if (GetComponent<TextMesh>())
 			{
 				GetComponent<TextMesh>().color = EventUiColor;
 			}
-			else if ((bool)GetComponent<SpriteRenderer>())
+			else if (GetComponent<SpriteRenderer>())
 			{
 				GetComponent<SpriteRenderer>().color = EventUiColor;
 			}
 		}
-		else if ((bool)GetComponent<Image>())
+		else if (GetComponent<Image>())
 		{
 			GetComponent<Image>().color = defaultColor;
 		}
-		else if ((bool)GetComponent<TextMeshProUGUI>())
+		else if (GetComponent<TextMeshProUGUI>())
 		{
 			GetComponent<TextMeshProUGUI>().color = defaultColor;
 		}
-		else if ((bool)GetComponent<TextMesh>())
+		else if (GetComponent<TextMesh>())
 		{
 			GetComponent<TextMesh>().color = defaultColor;
 		}
-		else if ((bool)GetComponent<SpriteRenderer>())
+		else if (GetComponent<SpriteRenderer>())
 		{
 			GetComponent<SpriteRenderer>().color = defaultColor;
 		}
