@@ -40,13 +40,13 @@ public class LaserBeam : MonoBehaviour
     }
 
     public void Fire(Character owner, Vector3 position, Quaternion rotation, Vector2 velocity, int damage, float range,
-        int maxDistancePergentage)
+        int minDamagePergentage)
     {
         this.owner = owner;
         transform.position = position;
         transform.rotation = rotation;
         Rigidbody.velocity = velocity;
-        minDamage = (int) (damage * (maxDistancePergentage / 100f));
+        minDamage = (int) (damage * (minDamagePergentage / 100f));
         this.damage = damage;
         this.range = range;
         dieRoutine = StartCoroutine(WaitForDie(position));
